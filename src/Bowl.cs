@@ -309,7 +309,7 @@ public class Bowl : MonoBehaviour
 		FX_Effect effect = m_MakeRecipe.Effect;
 		
 		if (m_Particle) {
-			if (effect == FX_Effect.NONE) {
+			if (effect == FX_Effect.None) {
 				m_Particle.enabled = false;
 				// Moves the emitter far off-screen as well as disabling it, so its particles stop
 				// showing.

@@ -234,7 +234,7 @@ public class CanManager : MonoBehaviour {
 	{
 		switch(error)
 		{
-		case Errors.NONE:
+		case Errors.NO_ERROR:
 			CreateAddCoinFromCan(response["user"]["add_coin"].AsInt);
 
 			UserMoneyUI.Instance.UpdateUserMoney();
@@ -262,7 +262,7 @@ public class CanManager : MonoBehaviour {
 	{
 		switch(error)
 		{
-		case Errors.NONE:
+		case Errors.NO_ERROR:
 			if(response["quest"].Count > 0)
 			{
 				List<GuestQuestItems> itemList = new List<GuestQuestItems>();

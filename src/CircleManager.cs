@@ -471,7 +471,7 @@ public class CircleManager : MonoBehaviour
 			{
 				m_StageOpenDic.Add(i, new StageOpen(STAGE_OPEN_TYPE.CUSTOMER, Extern.m_JsonParse.GetStageSetting(GameExtern.GetPtr().AreaItem, i).OpenGuest[0].ToString()));
 			}
-			else if (Extern.m_JsonParse.GetStageSetting(GameExtern.GetPtr().AreaItem, i).EventType != EVENT_TYPE.NOT_USE)
+			else if (Extern.m_JsonParse.GetStageSetting(GameExtern.GetPtr().AreaItem, i).EventType != StageGiftBox.GB_0000)
 			{
 				m_StageOpenDic.Add(i, new StageOpen(STAGE_OPEN_TYPE.EVENT, Extern.m_JsonParse.GetStageSetting(GameExtern.GetPtr().AreaItem, i).EventType.ToString()));
 			}
@@ -614,7 +614,7 @@ public class CircleManager : MonoBehaviour
 	{
 		switch (error)
 		{
-			case Errors.OK:
+			case Errors.NO_ERROR:
 
 				List<GuestQuestItems> complete = new List<GuestQuestItems>();
 				for (int i = 0; i < response["quest"].Count; i++)

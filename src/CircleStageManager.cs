@@ -152,7 +152,7 @@ public class CycleStageManager : MonoBehaviour {
 
 		switch(error)
 		{
-		case Errors.NONE:
+		case Errors.NO_ERROR:
 			SendStageInfoPacket();
 			break;
 		default:
@@ -226,7 +226,7 @@ public class CycleStageManager : MonoBehaviour {
 
 		switch(error)
 		{
-		case Errors.NONE:
+		case Errors.NO_ERROR:
 			
 			if (FacebookSDKManager.Instance.IsLogin())
 			{

@@ -88,7 +88,7 @@ public class CoffeeShop : GameManager
             CustomerManager.GetPtr().CheckCollisionCustomer();
 
             StuffItems iCollisionRes = CheckCollisionBowl(m_BowlList);
-            if (iCollisionRes != StuffItems.NONE)
+            if (iCollisionRes != StuffItems.None)
             {
                 CollisonBowSound(iCollisionRes);
             }

@@ -136,7 +136,7 @@ public class Config : MonoBehaviour
 			{
                 foreach (AreaItems item in System.Enum.GetValues(typeof(AreaItems)))
 				{
-					if (item == AreaItems.NONE) continue;
+					if (item == AreaItems.None) continue;
                     m_FocusStage[item.ToString()] = "0";
 				}
 			}
@@ -232,7 +232,7 @@ public class Config : MonoBehaviour
 
         foreach (AreaItems item in System.Enum.GetValues(typeof(AreaItems)))
 		{
-			if (item == AreaItems.NONE) continue;
+			if (item == AreaItems.None) continue;
             m_FocusStage[item.ToString()] = "0";
 		}
         m_AdsWatchTime = new DateTime();
@@ -248,7 +248,7 @@ public class Config : MonoBehaviour
     {
         foreach (AreaItems item in System.Enum.GetValues(typeof(AreaItems)))
 		{
-			if (item == AreaItems.NONE) continue;
+			if (item == AreaItems.None) continue;
             m_FocusStage[item.ToString()] = "0";
 		}
     }

@@ -35,12 +35,14 @@ public enum CUSTOMER_MOTION
 	ACT,
 }
 
+#if DUPLICATE_ENUMS // the build keeps the copy in Enum.cs
 public enum FEEL_EFFECT_TYPE
 {
 	NONE,
 	SONG,
 	ANGRY,
 }
+#endif
 
 public class Customer : MonoBehaviour
 {
@@ -1483,7 +1485,7 @@ public class Customer : MonoBehaviour
 			if(obj.name.Equals("B_ITEM") == false)
 			{
 				// 조합 중인 음식은 확인 완료.
-				if(bowl.m_CompleteGoods == GoodsItems.G_NONE)	
+				if(bowl.m_CompleteGoods == GoodsItems.None)	
 				{
 					return false;
 				}
@@ -1719,7 +1721,7 @@ public class Customer : MonoBehaviour
 			if(col.gameObject.name.Equals("B_ITEM") == false)
 			{
 				Bowl bowl = col.gameObject.GetComponent<Bowl>();
-				if(bowl.m_CompleteGoods == GoodsItems.G_NONE)
+				if(bowl.m_CompleteGoods == GoodsItems.None)
 				{
 					return;
 				}

@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using LitJson;
 
 
+#if DUPLICATE_ENUMS // the build keeps the copy in Enum.cs
 public enum FEEL_EFFECT_TYPE
 {
 	NORMAL,		//"!"
@@ -17,6 +18,7 @@ public enum FEEL_EFFECT_TYPE
 	DELICIOUS,	//"aqr_delicious"
 	DISAPPOINT,	//"aqr_disappoint"
 }
+#endif
 
 /// <summary>
 /// 손님 매니저

@@ -5,6 +5,14 @@ using UnityEngine;
 /// </summary>
 public delegate void IapFunc(SimpleJSON.JSONNode node);
 
+public delegate void CallbackNotice();
+
+public delegate void CompleteDownLoadFunc();
+
+public delegate void DeleFunc(Request req);
+
+public delegate void DoneFunc(SimpleJSON.JSONNode response, Errors error);
+
 public delegate void InitAssetBundleFunc();
 
 public delegate void NumberCallBackFunc();

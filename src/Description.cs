@@ -513,7 +513,7 @@ public class TutorialStruct{
 		JSONClass Result = new JSONClass();
 		Result.Add("Type",Type.ToString());
 		// Text is null for non-message types, so only the matching branch is written.
-		if(Type == TutorialTypes.MESSAGE){
+		if(Type == TutorialTypes.Ment){
 			Result.Add("Charpos",Charpos.ToString());
 			Result.Add("Face",Face.ToString());
 			Result.Add("Text",Text.ToString());

@@ -480,14 +480,14 @@ public class DogPopup : MonoBehaviour {
 	}
 	
 	/// <summary>
-	/// Only Errors.OK is handled; on any other error the buttons stay hidden and m_EnbleClick stays
+	/// Only Errors.NO_ERROR is handled; on any other error the buttons stay hidden and m_EnbleClick stays
 	/// false.
 	/// </summary>
 	void RecvSendPuppyPacket(JSONNode response, Errors error)
 	{
 		switch(error)
 		{
-		case Errors.OK:
+		case Errors.NO_ERROR:
 			m_GetCount = 0;
 			m_Reward = DOG_REWARD.EMPTY;
 			

@@ -1057,6 +1057,7 @@ public enum Errors
     POWERBALL_NOT_ENOUGHT_TIME                  = 4001,
     POWERBALL_KIND_DENY                         = 4002,
     RESTAURANT_NOT_ENOUGHT_TIME                 = 4100,
+    E_CANT_WATCH_ADS                            = 4101,
     
     // Ceremony
     QUEST_ACCEPT_FIRST                          = 4200,
@@ -1080,4 +1081,170 @@ public enum Errors
 	BAD_GATEWAY                         =   502,    // (Bad Gateway)
 	SERVICE_UNAVAILABLE                 =   503,    // (Service Unavailable) API service temporarily unavailable. Try again later.
 	GATEWAY_TIMEOUT                     =   504,    // (Timeout)
+}
+
+/// <summary>
+/// Server commands; ModelManager.MakeUrl gives each its path, and CheckUrl wants exactly these.
+/// </summary>
+public enum Cmds
+{
+    ACCOUNT_SESSION,
+    ACCOUNT_NEW,
+    USER_INFO,
+    ITEM_INFO,
+    ITEM_UPGRADE,
+    ITEM_UPGRADE_FREE,
+    STAGE_INFO,
+    STAGE_CLEAR,
+    AREA_INFO,
+    AREA_BUY,
+    DAILY,
+    INGAME_ITEM,
+    FACEBOOK,
+    FRIEND_SCORE,
+    SHOP_INFO,
+    SHOP_CANCLE,
+    SHOP_TESTER,
+    SHOP_ANDROID,
+    SHOP_IOS,
+    SHOP_FACEBOOK,
+    SHOP_ITEM,
+    REWARD_CODE,
+    POWERBALL_SPIN,
+    WATCH_ADS,
+    STREET_CLEANING,
+    FACEBOOK_SOCIAL,
+    DAILY_INCOME,
+    QUEST,
+    QUEST_TRIGGER,
+    QUEST_UPDATE,
+    QUEST_REWARD,
+    PUPPY,
+    POST_MAIL
+}
+
+/// <summary>
+/// Wire encoding of a packet: Base64 for the session request, Rijndael for the rest.
+/// </summary>
+public enum EncodingType
+{
+    Base64,
+    Rijndael
+}
+
+/// <summary>
+/// Server target of the build; Network.SetIP picks the addresses by it.
+/// </summary>
+public enum COMPILE
+{
+    AWS_TEST,
+    AWS_DEV,
+    AWS_CANVAS_DEV,
+    AWS_CANVAS_PRODUCT,
+    PRODUCT
+}
+
+public enum BowlItems {
+    None = 0,
+    B_1001 = 1,
+    B_1002 = 2,
+    B_1003 = 3,
+    B_2001 = 4,
+    B_3001 = 5,
+    B_4001 = 6,
+}
+
+public enum AchivementItems {
+    None = 0,
+}
+
+/// <summary>
+/// Guest trait, compared as a number with the guest data's "hurdle" (0 = none).
+/// </summary>
+public enum CUSTOMER_FEATURE
+{
+    ALONE_WAITTIME_BUFF = 1,
+    ALL_WAITTIME_DEBUFF = 2,
+    ALONE_WAITTIME_DEBUFF = 3,
+    ALL_WAITTIME_BUFF = 4,
+    ALL_CLEAN_WAITTIME_BUFF = 5,
+    EXTEND_TIME = 6,
+    HIDE_ORDER = 7,
+    ORDER_ALL = 8,
+    ORDER_FIRST = 9,
+    TWO_CHOICE = 10,
+    TIP_2X = 11,
+    PLAYTIME_BUFF = 12
+}
+
+/// <summary>
+/// Price option of an area purchase, sent as "open_type"; 0 is the free first area.
+/// </summary>
+public enum AreaBuyTypes
+{
+    AREA_BUY_1 = 1,
+    AREA_BUY_2 = 2,
+    AREA_BUY_3 = 3,
+    AREA_BUY_4 = 4
+}
+
+public enum BALLOON_TYPE
+{
+    ORDER,
+    MENT
+}
+
+public enum CAMERA_DIR
+{
+    STOP,
+    LEFT,
+    RIGHT
+}
+
+public enum CAN_MOTION
+{
+    WAIT,
+    TOUCH,
+    GET
+}
+
+public enum BENCH_MOTION
+{
+    WAIT,
+    TOUCH,
+    GIFT,
+    LOG_OFF
+}
+
+public enum BEEF_MOTION
+{
+    NONE,
+    BLUE_WAIT,
+    BLUE_ROTATE,
+    RARE_WAIT,
+    RARE_ROTATE,
+    MEDIUM_WAIT,
+    MEDIUM_ROTATE,
+    WELLDONE_WAIT,
+    WELLDONE_DANGRY,
+    FAIL
+}
+
+public enum BALLBOX_MOTION
+{
+    WAIT,
+    IN,
+    OUT
+}
+
+public enum BOX_MOTION
+{
+    NONE,
+    WAIT,
+    OPEN,
+    REWARD
+}
+
+namespace EnumTypes
+{
 }

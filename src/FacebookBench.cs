@@ -201,7 +201,7 @@ public class FacebookBench : MonoBehaviour {
 			FacebookSDKManager.Instance.Logout();
 			GameExtern.OkBox(Extern.GetMsg("FB_LOGIN_FAIL"), null);
 			return;
-			case Errors.NONE:
+			case Errors.NO_ERROR:
 			break;
 		}
 

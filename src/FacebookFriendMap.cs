@@ -22,8 +22,8 @@ public class FacebookFriendMap
     JsonParse cJP = JsonParse.GetInstance();
     foreach (AreaItems area in System.Enum.GetValues(typeof(AreaItems)))
     {
-      // COUNT is a sentinel in the enum, not a real area, so it gets no buckets.
-      if (area == AreaItems.COUNT)
+      // None is not a real area, so it gets no buckets.
+      if (area == AreaItems.None)
         continue;
 
       m_Scores[area] = new Dictionary<int, List<FacebookFriend>>();

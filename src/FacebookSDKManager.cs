@@ -260,7 +260,7 @@ public class FacebookSDKManager : MonoBehaviour {
     FacebookFriend pFriend = GetFacebookMyInfo();
     foreach (AreaItems area in System.Enum.GetValues(typeof(AreaItems)))
     {
-      if (area == AreaItems.COUNT)
+      if (area == AreaItems.None)
         continue;
 
       saveData = cLData.Load(area, HashItems.STAGES);

@@ -164,7 +164,7 @@ public class FacebookSharePopup : MonoBehaviour {
 		
 		switch(error)
 		{
-		case Errors.OK:
+		case Errors.NO_ERROR:
 			Config.GetPtr().SaveShareID(imgID);
 			UserMoneyUI.Instance.UpdateUserMoney();
 			break;

@@ -84,7 +84,7 @@ public class FreeTicket : MonoBehaviour {
 		switch(m_CurMotion)
 		{
 		case FREE_TICKET_MOTION.TOUCH:
-			UnityAdsManager.Instance.ShowRewardedAd(ADS_KIND.FREE_TICKET);
+			UnityAdsManager.Instance.ShowRewardedAd(UnityAdsManager.ADS_KIND.FREE_TICKET);
 			Release();
 			break;
 		}

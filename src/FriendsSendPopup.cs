@@ -383,7 +383,7 @@ public class FriendsSendPopup : MonoBehaviour
 	{
 		isSending = false;
 
-		if (error == Errors.OK) {
+		if (error == Errors.NO_ERROR) {
 			Config.GetPtr ().GiftTicket();
 			UserMoneyUI.Instance.UpdateUserMoney ();
 

@@ -15,6 +15,7 @@ public enum AreaItems
 	A_0004,		//"A_0004";
 }
 
+#if DUPLICATE_ENUMS // the build keeps the copy in Enum.cs
 public enum SCENE
 {
 	NONE,
@@ -27,6 +28,7 @@ public enum SCENE
 	BACK,
 	NPK_UPGRADE,
 };
+#endif
 
 /// <summary>
 /// 게임 외적인 관리자
@@ -251,7 +253,7 @@ public class GameExtern : MonoBehaviour
 	/// <param name="yes">Yes.</param>
 	/// <param name="no">No.</param>
 	public static void ConfirmBox(string str, PopupCallBackFunc yes, 
-		PopupCallBackFunc no)
+		PopupCallBackFunc no = null)
 	{
 		DefaultPopup msg = new GameObject().AddComponent<
 			DefaultPopup>();
@@ -263,7 +265,7 @@ public class GameExtern : MonoBehaviour
 	/// </summary>
 	/// <param name="str">String.</param>
 	/// <param name="ok">Ok.</param>
-	public static void OkBox(string str, PopupCallBackFunc ok)
+	public static void OkBox(string str, PopupCallBackFunc ok = null)
 	{
 		DefaultPopup msg = new GameObject().AddComponent<
 			DefaultPopup>();

@@ -98,7 +98,7 @@ public class GrillShop : GameManager
 			CustomerManager.GetPtr().CheckCollisionCustomer();
 			// Default means no plate took the item, so no drop sound plays.
 			StuffItems si = CheckCollisionBowl(m_BowlList);
-			if( si != StuffItems.Default )
+			if( si != StuffItems.None )
 			{
 				// Only a drop that a plate accepted gets a sound, picked by the item that was
 				// added.

@@ -128,7 +128,7 @@ public class GuestQuestManager {
 		for (int i = 0; i < node.Count; i++) {
 			GuestQuestItems quest = (GuestQuestItems)Enum.Parse (typeof(GuestQuestItems), node [i] ["id"].Value);
 			// A quest the server reports as not triggered is reset to count 0 and status 0.
-			if (node [i] ["status"].AsInt != (int)GuestQuestStatus.NoTrigger) {
+			if (node [i] ["status"].AsInt != (int)GuestQuestStatus.None) {
 				m_Quests [quest].ForceSetCount (node [i] ["count"].AsInt, node [i] ["status"].AsInt);
 			}
 			else {
@@ -183,7 +183,7 @@ public class GuestQuestManager {
 		///////////  이미 퀘스트 받음 여부 체크
 		List<GuestQuestItems> quests = m_Parser.GetTriggerQuest (guest);
 		foreach (GuestQuestItems item in quests) {
-			if (m_Quests [item].Status != GuestQuestStatus.NoTrigger) {
+			if (m_Quests [item].Status != GuestQuestStatus.None) {
 				return QuestTriggerResult.OtherQuest;
 			}
 		}
@@ -196,7 +196,7 @@ public class GuestQuestManager {
 	/// <summary>
 	/// Only quests in the NotEnought state and below MaxCount collect increments.
 	/// </summary>
-	public void AddQuest (GuestQuestItems quest, int count) {
+	public void AddQuest (GuestQuestItems quest, int count = 1) {
 		if (m_Quests [quest].Status != GuestQuestStatus.NotEnought)
 			return;
 		
@@ -221,7 +221,7 @@ public class GuestQuestManager {
 	public GuestQuestStruct GetQuestStruct (GuestItems guest) {
 		List<GuestQuestItems> quests = m_Parser.GetTriggerQuest (guest);
 		foreach (GuestQuestItems item in quests) {
-			if (m_Quests [item].Status != GuestQuestStatus.NoTrigger && m_Quests [item].Status != GuestQuestStatus.NoQuest) {
+			if (m_Quests [item].Status != GuestQuestStatus.None && m_Quests [item].Status != GuestQuestStatus.NoQuest) {
 				return m_Quests [item];
 			}
 		}

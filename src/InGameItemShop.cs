@@ -77,7 +77,7 @@ public class InGameItemShop
 	/// </summary>
 	public bool OnSale(int stage)
 	{
-		if (m_IsSale != SaleState.None)
+		if (m_IsSale != SaleState.NotReady)
 			return false;
 
 		if (m_Stage <= stage) {

@@ -105,7 +105,7 @@ public class NeonSign : MonoBehaviour
 	}
 
 	void ShowAds(){
-		UnityAdsManager.Instance.ShowRewardedAd(ADS_KIND.NEON_SIGN);
+		UnityAdsManager.Instance.ShowRewardedAd(UnityAdsManager.ADS_KIND.NEON_SIGN);
 		// Switching to off before the countdown ends keeps the sign dark until UpdateAdsTime finds
 		// the cooldown over.
 		SetNeonSignMotion(NEONSIGN_MOTION.OFF);

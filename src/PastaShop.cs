@@ -73,7 +73,7 @@ public class PastaShop : GameManager {
 			// handlers must therefore still find m_SelectObj set.
 			CustomerManager.GetPtr().CheckCollisionCustomer();
 			StuffItems stuff_item = CheckCollisionBowl(m_BowlList);
-			if (stuff_item != StuffItems.NONE) {
+			if (stuff_item != StuffItems.None) {
 				CollisonBowSound(stuff_item);
 			}
 			CheckCollisionWine();

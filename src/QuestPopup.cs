@@ -383,7 +383,7 @@ public class QuestPopup : MonoBehaviour
 
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     if (response["user"]["add_coin"].AsInt > 0)
                     {

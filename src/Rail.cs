@@ -81,7 +81,7 @@ public class Rail : MonoBehaviour {
 		//로테이션 레일
 		m_RotationRail = gameObject.GetComponentInChildren<SkeletonAnimation>();
 		m_RotationRail.skeleton.SetToSetupPose();
-		m_RotationRail.name = EnumTypes.MachineItems.M_4003.ToString();
+		m_RotationRail.name = MachineItems.M_4003.ToString();
 		m_RotationRail.state.SetAnimation( 0 , "rail_"+machine.OperationLv, true );
 		gameObject.transform.position = new Vector3( 0f, -542f, -100f );
 		MyAssetBundle.ChangeShader(gameObject);
@@ -93,7 +93,7 @@ public class Rail : MonoBehaviour {
 		m_StartRail.skeleton.SetToSetupPose();
 		m_StartRail.state.SetAnimation( 0 , "rail_"+machine.OperationLv, true );
 		m_StartRail.transform.position = new Vector3( -812, -294f, -100f );
-		m_StartRail.name = EnumTypes.MachineItems.M_4003.ToString()+"_S";
+		m_StartRail.name = MachineItems.M_4003.ToString()+"_S";
 		m_OldStartRailTimeScale = 1f + machine.OperationLv * 0.5f;
 		// The start rail stays frozen until a bowl moves, and m_OldStartRailTimeScale holds the
 		// speed to restore.
@@ -374,7 +374,7 @@ public class Rail : MonoBehaviour {
 		if( obj.name.Contains( "B_" ) )
 		{
 			Bowl bowl = obj.GetComponent<Bowl>();
-			if( bowl.m_CompleteGoods == StuffItems.None )
+			if( bowl.m_CompleteGoods == GoodsItems.None )
 				return false;
 
 			int idx = 1;

@@ -63,7 +63,7 @@ public class ResultPopup : MonoBehaviour {
     private float changAniTime = 0.0f;
     private bool isScoreAni = false;
 
-    private StageGiftBox eventType = StageGiftBox.NONE;
+    private StageGiftBox eventType = StageGiftBox.GB_0000;
     private int eventValue = 0;
     private string eventName;
     private SkeletonAnimation boxEventAni = null;
@@ -483,7 +483,7 @@ public class ResultPopup : MonoBehaviour {
     void SetResultState() {
         if(isSuccess) {
             btnUpgrade.normalSprite = "btn_2";
-            if(eventType != StageGiftBox.NONE) {
+            if(eventType != StageGiftBox.GB_0000) {
                 // While the gift box is on screen, OK and Upgrade stay hidden. EndBoxMotion brings
                 // them back after the reward motion has played.
                 btnOk.gameObject.SetActive(false);
@@ -782,7 +782,7 @@ public class ResultPopup : MonoBehaviour {
 	{
         switch(error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
             break;
         }
 	}	

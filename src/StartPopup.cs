@@ -551,7 +551,7 @@ public class StartPopup : MonoBehaviour
 	{
 		switch (error) 
 		{
-			case Errors.None:
+			case Errors.NO_ERROR:
 			{
 				JSONNode node = response["use_item"];
 				int count = node.Count;

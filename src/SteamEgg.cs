@@ -48,7 +48,7 @@ public class SteamEgg : MonoBehaviour {
 
 	public void InitSteamEgg( MachineInfo info )
 	{
-		StuffInfo useStuffinfo = GameManager.GetPtr().m_Info.GetInfo(EnumTypes.StuffItems.S_4012);
+		StuffInfo useStuffinfo = GameManager.GetPtr().m_Info.GetInfo(StuffItems.S_4012);
 		m_MachineInfo = info;
 		gameObject.name = info.ID.ToString();
 		gameObject.transform.position = new Vector3( -432, -310, -150f);
@@ -61,7 +61,7 @@ public class SteamEgg : MonoBehaviour {
 		// The play clip is slowed by OperationTime / duration, so one pass lasts OperationTime
 		// seconds; for example, a 2-second clip with a 10-second time plays at 0.2x.
 		m_TimeScale = (float)info.OperationTime / motion_ani.duration;
-		m_InputStuff = GameExtern.InputSutff( EnumTypes.StuffItems.S_4012 );
+		m_InputStuff = GameExtern.InputSutff( StuffItems.S_4012 );
 		SetSteamEggMotion( STEAM_EGG_MOTION.WAIT );
 		MyAssetBundle.ChangeShader(gameObject);
 		m_GoodsPrefab = MyAssetBundle.LoadPrefab ( GameExtern.GetPtr().GetAreaString() , "S_4013" );

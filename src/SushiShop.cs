@@ -112,7 +112,7 @@ public class SushiShop : GameManager
 
                 CustomerManager.GetPtr().CheckCollisionCustomerFromSushiShop();
                 StuffItems item = CheckCollisionBowl(m_BowlList);
-                if (item != StuffItems.S_NULL)
+                if (item != StuffItems.None)
                 {
                     CollisonBowSound(item);
                 }
@@ -144,19 +144,19 @@ public class SushiShop : GameManager
         {
             case StuffItems.S_4010:
             case StuffItems.S_4011:
-                Sound.Play(Sound.SND.FISH_EGG_SND, false);
+                Sound.Play(SND.FISH_EGG_SND, false);
                 break;
             case StuffItems.S_4002:
-                Sound.Play(Sound.SND.RICE_SND, false);
+                Sound.Play(SND.RICE_SND, false);
                 break;
             case StuffItems.S_4003:
-                Sound.Play(Sound.SND.WASABI_SND, false);
+                Sound.Play(SND.WASABI_SND, false);
                 break;
             case StuffItems.S_4004:
-                Sound.Play(Sound.SND.LAVER_SND, false);
+                Sound.Play(SND.LAVER_SND, false);
                 break;
             default:
-                Sound.Play(Sound.SND.FISH_SND, false);
+                Sound.Play(SND.FISH_SND, false);
                 break;
         }
     }
@@ -205,9 +205,9 @@ public class SushiShop : GameManager
     /// BGM pauses the shop music; any other sound type pauses only the fried-shrimp machine's
     /// sound.
     /// </summary>
-    public void PauseSound(Sound.SOUND_TYPE type)
+    public void PauseSound(SOUND_TYPE type)
     {
-        if (type == Sound.SOUND_TYPE.BGM)
+        if (type == SOUND_TYPE.BGM)
         {
             if(m_SushiBgm)
             {
@@ -223,9 +223,9 @@ public class SushiShop : GameManager
         }
     }
 
-    public void ResumeSound(Sound.SOUND_TYPE type)
+    public void ResumeSound(SOUND_TYPE type)
     {
-        if (type == Sound.SOUND_TYPE.BGM)
+        if (type == SOUND_TYPE.BGM)
         {
             if (m_SushiBgm)
             {
@@ -234,7 +234,7 @@ public class SushiShop : GameManager
             else
             {
                 // If the music was never started, resuming starts it looping instead.
-                m_SushiBgm = Sound.Play(Sound.SND.SUSHI_BGM_SND, true);
+                m_SushiBgm = Sound.Play(SND.SUSHI_BGM_SND, true);
             }
         }
         else
@@ -266,7 +266,7 @@ public class SushiShop : GameManager
 
 		CreateBowl(BowlItems.B_4001.ToString(),TABLE_TYPE.FIRST);
 
-        m_SushiBgm = Sound.Play(Sound.SND.SUSHI_BGM_SND,true);
+        m_SushiBgm = Sound.Play(SND.SUSHI_BGM_SND,true);
 
         Invoke("OpenAnimation", 1.0f);
     }
@@ -556,7 +556,7 @@ public class SushiShop : GameManager
         // next frame.
         if (m_Rail.InputStartRail(m_CompleteGoods[0]) == true)
         {
-            Sound.Play(Sound.SND.SUSHI_MOVE_SND, false);
+            Sound.Play(SND.SUSHI_MOVE_SND, false);
             m_CompleteGoods.RemoveAt(0);
         }
     }

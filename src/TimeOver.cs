@@ -23,7 +23,7 @@ public class TimeOver : MonoBehaviour {
         m_Ani.skeleton.SetToSetupPose();
         m_Ani.state.SetAnimation(0, "animation", false);
 
-        Sound.Play(Sound.SND.TIMEOVER_SND, false);
+        Sound.Play(SND.TIMEOVER_SND, false);
     }
 
     private void EndTimeOverMotion(Spine.AnimationState state, int trackIndex, int loopcnt)

@@ -177,7 +177,7 @@ public class TitleManager : MonoBehaviour
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     SendUserInfoPacket();
                     FacebookSDKManager.Instance.SetFriendFromMyInfo();
@@ -204,7 +204,7 @@ public class TitleManager : MonoBehaviour
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     // Server hashes must be stored before SendAreaInfoPacket and SendQuestPacket
                     // compare against them.
@@ -243,7 +243,7 @@ public class TitleManager : MonoBehaviour
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     SendQuestPacket();
                 }
@@ -274,7 +274,7 @@ public class TitleManager : MonoBehaviour
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     DeleteLoading();
                 }

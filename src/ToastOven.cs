@@ -178,7 +178,7 @@ class
 				lv = 1;
 				// With no item selected the level stays 1, e.g. "lv1_2_cookie_play" when a level 1
 				// cookie is baking.
-				if (m_SelectItem != StuffItems.NONE)
+				if (m_SelectItem != StuffItems.None)
 						lv = GameManager.GetPtr ().m_Info.GetInfo (m_SelectItem).Lv;
                 
 				switch (m_CurMotion) {

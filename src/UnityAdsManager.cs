@@ -12,7 +12,8 @@ public class UnityAdsManager : MonoBehaviour
     public enum ADS_KIND
     {
         NEON_SIGN,
-        ROBBY
+        ROBBY,
+        FREE_TICKET = ROBBY
     }
     private ADS_KIND m_Kind;
     public static UnityAdsManager Instance
@@ -253,7 +254,7 @@ public class UnityAdsManager : MonoBehaviour
     {
         switch (error)
         {
-            case Errors.E_SUCCESS:
+            case Errors.NO_ERROR:
                 {
                     int nCoin, nJem, nTicket;
                     nCoin = response["user"]["add_coin"].AsInt;

@@ -101,7 +101,7 @@ public class UpgradePopup : MonoBehaviour {
 	#endregion
 	//----------------------------------------------------------------------------------------
 
-	public void Init(bool tutorial, int stage)
+	public void Init(bool tutorial, int stage = -1)
 	{
 		// Set until AddScroll runs at the end of the opening animation; ClickUpgrade and
 		// ClickClose ignore input while it is true.
@@ -885,7 +885,7 @@ public class UpgradePopup : MonoBehaviour {
 
 	private void RecvItemUpgradePacket(SimpleJSON.JSONNode response, Errors error)
 	{
-		if(error == Errors.NETWORK_OK) {
+		if(error == Errors.NO_ERROR) {
 			Sound.Play(SND.UPGRADE_SND);
 
 			string id = response["upgrade"]["item_id"].Value;

@@ -170,7 +170,7 @@ public class WorldManager : MonoBehaviour {
             else
             {
                 // NONE has no content, so an update notice is shown.
-                if (area_id != AreaItems.NONE)
+                if (area_id != AreaItems.None)
                 {                    
                     AreaItems preArea_id = GameExtern.GetPtr().GetPreviousThemaID(area_id);
                     OpenArea(preArea_id, area_id);                   
@@ -188,7 +188,7 @@ public class WorldManager : MonoBehaviour {
     {
         // An area that is not bought opens only when the one before it has stars; then a purchase
         // popup is shown instead of the stage.
-        if (PreArea != AreaItems.NONE)
+        if (PreArea != AreaItems.None)
         {
             if (ModelManager.GetInstance().GetStageModel().GetAreaStars(Now) < 0)
             {
@@ -315,7 +315,7 @@ public class WorldManager : MonoBehaviour {
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     AreaItems areaItem = (AreaItems)System.Enum.Parse(typeof(AreaItems), response["area"]["area"].Value);
                     WorldObjectManager.GetPtr().AreaBuy(areaItem);
@@ -357,7 +357,7 @@ public class WorldManager : MonoBehaviour {
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     // Shows the bonus, then adds one trigger and one quest step and sends them.
                     if (ModelManager.GetInstance().GetDailyData().GetTodayBonus().IsNew == 1)
@@ -410,7 +410,7 @@ public class WorldManager : MonoBehaviour {
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     List<GuestQuestItems> questlist = new List<GuestQuestItems>();
                     for (int i = 0; i < response["quest"].Count; i++)
@@ -461,7 +461,7 @@ public class WorldManager : MonoBehaviour {
     {
         switch (error)
         {
-            case Errors.NONE:
+            case Errors.NO_ERROR:
                 {
                     for (int i = 0; i < response["quest"].Count; i++)
                     {

@@ -400,7 +400,7 @@ public class WorldShop : MonoBehaviour {
 	{
 		m_SendPacket = false;
 		switch (error) {
-		case Errors.NONE:
+		case Errors.NO_ERROR:
 		{
 			UserMoneyUI.Instance.UpdateUserMoney ();
 			int nCoin = response ["user"] ["add_coin"].AsInt;
@@ -454,7 +454,7 @@ public class WorldShop : MonoBehaviour {
 	private void RecvTriggerPacket(SimpleJSON.JSONNode response, Errors error)
 	{
 		switch (error) {
-		case Errors.NONE:
+		case Errors.NO_ERROR:
 		{
 			if(response["quest"].Count > 0)
 			{

@@ -1,0 +1,45 @@
+using UnityEngine;
+
+/// <summary>
+/// The scenes' root objects: all that the player knows of the game's scenes.
+/// </summary>
+public static class Scenes
+{
+	public static void Build(string name)
+	{
+		if (name == "Resume")
+		{
+			new GameObject("ResumeManager", typeof(ResumeManager));
+			return;
+		}
+
+		GameObject uiRoot = new GameObject("UI Root", typeof(UIPanel));
+		uiRoot.layer = LayerMask.NameToLayer("NGUI");
+		GameObject camera = new GameObject("Main Camera", typeof(Camera));
+		camera.tag = "MainCamera";
+		camera.GetComponent<Camera>().orthographic = true;
+
+		switch (name)
+		{
+			case "Title":
+				new GameObject("TitleManager", typeof(TitleManager));
+				break;
+			case "Intro":
+				new GameObject("Caption", typeof(UILabel)).transform.parent = uiRoot.transform;
+				GameObject skip = new GameObject("SkipBtn", typeof(UIButton), typeof(BoxCollider));
+				skip.transform.parent = uiRoot.transform;
+				new GameObject("IntroManager", typeof(IntroManager));
+				break;
+			case "World":
+				camera.AddComponent<ScrollCameraManager>();
+				new GameObject("WorldManager", typeof(WorldManager));
+				break;
+			case "CircleStage":
+				new GameObject("CycleStageManager", typeof(CycleStageManager));
+				break;
+			case "Game":
+				new GameObject("ThemeManager", typeof(ThemeManager));
+				break;
+		}
+	}
+}
