@@ -31,7 +31,13 @@ public static class Scenes
 				new GameObject("IntroManager", typeof(IntroManager));
 				break;
 			case "World":
+				// The town is laid out in 1920x1080 units: the camera shows 1080 of them in height.
+				camera.GetComponent<Camera>().orthographicSize = 540f;
 				camera.AddComponent<ScrollCameraManager>();
+				// The sky behind the town, carried by the camera; ScrollCameraManager scrolls its texture.
+				GameObject sky = new GameObject("Quad_BG", typeof(MeshRenderer));
+				sky.transform.parent = camera.transform;
+				sky.transform.localPosition = new Vector3(0f, 0f, 100f);
 				new GameObject("WorldManager", typeof(WorldManager));
 				break;
 			case "CircleStage":

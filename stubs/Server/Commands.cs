@@ -19,7 +19,7 @@ namespace GameServerStandIn
             UNKNOWN_FRIEND = 3600, NOT_FOUND_PRODUCT = 3700, NOT_FOUND_PAYLOAD = 3701, INVALID_ANDROID_PURCHASE_DATA = 3702,
             INVALID_IOS_PURCHASE_DATA = 3703, INVALID_REWARD_CODE = 3800, NOT_FOR_MY_CODE = 3801, USED_REWARD_CODE = 3802,
             NOT_ENOUGHT_CLEARED_STAGE = 3900, BUYED_ITEM = 3901, POWERBALL_MISMATCH_COUNT = 4000,
-            POWERBALL_NOT_ENOUGHT_TIME = 4001, POWERBALL_KIND_DENY = 4002, RESTAURANT_NOT_ENOUGHT_TIME = 4100,
+            POWERBALL_NOT_ENOUGHT_TIME = 4001, POWERBALL_KIND_DENY = 4002, RESTAURANT_NOT_ENOUGHT_TIME = 4100, E_CANT_WATCH_ADS = 4101,
             QUEST_ACCEPT_FIRST = 4200, QUEST_TRIGGER_MISMATCH = 4202;
 
         // What a new player starts with, and the rewards no table gives.
@@ -559,7 +559,7 @@ namespace GameServerStandIn
             string last;
             // The neon sign has a cool time (setting adwatchcooltime, minutes; a minute's slack for the client's clock).
             if (kind == 0 && p.AdTime.TryGetValue("0", out last) && Time.Now < Time.Parse(last).AddMinutes(Setting("adwatchcooltime") - 1))
-                throw new ServerError(RESTAURANT_NOT_ENOUGHT_TIME);
+                throw new ServerError(E_CANT_WATCH_ADS);
             p.AdTime[kind.ToString()] = Time.Text(Time.Now);
             int coin = kind == 0 ? NeonSignCoin : 0, ticket = kind == 1 ? AdTicket : 0;
             p.Coin += coin; p.Ticket += ticket;

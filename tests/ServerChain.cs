@@ -1,0 +1,88 @@
+using System;
+using System.IO;
+using GameServerStandIn;
+using SimpleJSON;
+using UnityEngine;
+
+// The title's start for tests: a fresh engine, the server and CDN stand-in on a free port, the
+// static tables loaded through StaticData and JsonParse, and requests sent as the game sends them.
+public sealed class ServerChain : IDisposable
+{
+	public readonly GameServer Server;
+
+	// returning: a player the server already knows, given this device's GUID.
+	public ServerChain(string cdnDir = null, PlayerRecord returning = null)
+	{
+		string dir = TestHost.NewPlayerData();
+		string stateFile = null;
+		if (returning != null)
+		{
+			Config.GetPtr().Init();
+			returning.Guid = Config.GetPtr().GUID;
+			var state = new ServerState { NextUserId = int.Parse(returning.Id) + 1 };
+			state.Players[returning.Id] = returning;
+			stateFile = Path.Combine(dir, "server-state.json");
+			state.Save(stateFile);
+		}
+		Server = GameServer.Start(0, cdnDir, stateFile);
+		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:" + Server.Port);
+		new GameObject("UI Root", typeof(UIPanel));
+	}
+
+	// TitleManager's order: Config and messages, the tables from the CDN, JsonParse, ModelManager.
+	public ModelManager LoadStaticData()
+	{
+		Extern.InitVariable();
+		bool loaded = false;
+		new GameObject("StaticData").AddComponent<StaticData>().LoadStaticFileFromCdn(() => loaded = true);
+		Pump(() => loaded);
+		Extern.m_JsonParse = JsonParse.GetInstance();
+		return ModelManager.GetInstance();
+	}
+
+	// Pushes a request through VirtualServer (which opens the session first) and runs frames
+	// until its DoneFun has run.
+	public JSONNode Send(Cmds cmd, out Errors error, params string[] keysAndValues)
+	{
+		Request request = new GameObject("Request").AddComponent<Request>();
+		request.JsonInsertString(ModelManager.GetInstance().GetSessionKey(), "session_key");
+		for (int i = 0; i < keysAndValues.Length; i += 2)
+			request.JsonInsertString(keysAndValues[i + 1], keysAndValues[i]);
+		JSONNode reply = null;
+		Errors result = Errors.NO_ERROR;
+		bool done = false;
+		request.DoneFun = (response, e) => { reply = response; result = e; done = true; };
+		request.m_nCmd = cmd;
+		VirtualServer.GetPtr().PushPacket(request);
+		Pump(() => done);
+		PlayerLoop.Frame();	// Network drops the answered request from its queue on the next frame
+		error = result;
+		return reply;
+	}
+
+	public static void Pump(Func<bool> done)
+	{
+		for (int frame = 0; frame < 600 && !done(); frame++)
+			PlayerLoop.Frame();
+		if (!done())
+			throw new TimeoutException("not done after 600 frames; " + string.Join("; ", PlayerLoop.Exceptions));
+	}
+
+	// A copy of cdn/ whose data folder the test may change.
+	public static string CopyCdn()
+	{
+		string from = Path.Combine(PlayerLoop.ResourcesRoot, "..", "cdn", "data");
+		string to = Path.Combine(Path.GetTempPath(), "game-tests-cdn-" + Guid.NewGuid().ToString("N"));
+		Directory.CreateDirectory(Path.Combine(to, "data"));
+		foreach (string file in Directory.GetFiles(from))
+			File.Copy(file, Path.Combine(to, "data", Path.GetFileName(file)));
+		return to;
+	}
+
+	public void Dispose()
+	{
+		Server.Stop();
+		Environment.SetEnvironmentVariable("GAME_SERVER", null);
+		PlayerLoop.Reset();
+	}
+}
