@@ -146,6 +146,11 @@ public class Host
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null && sprite.enabled)
 			sb.Append(" [").Append(sprite.spriteName).Append(']');
+		tk2dSprite tk2d = go.GetComponent<tk2dSprite>();
+		if (tk2d != null)
+			sb.Append(" [").Append(tk2d.spriteName).Append(']');
+		if (go.GetComponent<Camera>() != null)
+			sb.Append(' ').Append(t.position.ToString());
 		SkeletonAnimation skeleton = go.GetComponent<SkeletonAnimation>();
 		if (skeleton != null && skeleton.state != null && skeleton.state.GetCurrent(0) != null)
 			sb.Append(" <").Append(skeleton.state.GetCurrent(0).Animation.Name).Append('>');
