@@ -18,6 +18,8 @@ public static class Scenes
 		GameObject camera = new GameObject("Main Camera", typeof(Camera));
 		camera.tag = "MainCamera";
 		camera.GetComponent<Camera>().orthographic = true;
+		// The scenes are laid out in 1920x1080 units: the camera shows 1080 of them in height.
+		camera.GetComponent<Camera>().orthographicSize = 540f;
 
 		switch (name)
 		{
@@ -31,8 +33,6 @@ public static class Scenes
 				new GameObject("IntroManager", typeof(IntroManager));
 				break;
 			case "World":
-				// The town is laid out in 1920x1080 units: the camera shows 1080 of them in height.
-				camera.GetComponent<Camera>().orthographicSize = 540f;
 				camera.AddComponent<ScrollCameraManager>();
 				// The sky behind the town, carried by the camera; ScrollCameraManager scrolls its texture.
 				GameObject sky = new GameObject("Quad_BG", typeof(MeshRenderer));

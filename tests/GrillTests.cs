@@ -1,19 +1,22 @@
-using System;
 using System.Collections.Generic;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
 // Issue 4 / issue 16 A3-1: a machine advancing through its Spine states to a finished product.
-// The grill restaurant (A_0003, the first area) on the server and CDN stand-in: the area's bundle
-// is downloaded through MyAssetBundle, the Game scene runs stage 1, raw meat is dragged from its
-// button onto a grill slot, and the steak turns blue, rare, medium, well done.
+// The grill of the first restaurant (A_0003) on the server and CDN stand-in: the area's bundle is
+// downloaded through MyAssetBundle, the grill is built as GrillShop builds it, raw meat is dragged
+// onto a slot (the engine's triggers pick the slot) and dropped as GrillShop drops it; the steak
+// turns blue, rare, medium, well done, then danger and burnt; a second one, taken at rare, goes on a
+// plate.
+// The Game scene itself is not started: its round start needs Resources views of the round flow
+// (Prefabs/Effect/ReadyEffect, Prefabs/UI/GameUI, guests...) that do not exist yet.
 [Collection("engine")]
 public class GrillTests
 {
-	// Logs in as the title does, asks the item and stage data of A_0003 as the stage map does,
-	// downloads the area's bundle as the town does, then loads the Game scene for stage 1.
-	static Host StartGrillRound(ServerChain chain)
+	// Logs in as the title does, asks the item and stage data of A_0003 as the stage map does and
+	// downloads the area's bundle as the town does.
+	static void EnterGrillArea(ServerChain chain)
 	{
 		chain.LoadStaticData();
 		Errors error;
@@ -24,6 +27,8 @@ public class GrillTests
 		Assert.Equal(Errors.NO_ERROR, error);
 		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0003");
 		Assert.Equal(Errors.NO_ERROR, error);
+		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
+		GameExtern.GetPtr().Stage = 1;
 
 		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
 		bool manifest = false, downloaded = false;
@@ -31,12 +36,6 @@ public class GrillTests
 		ServerChain.Pump(() => manifest);
 		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0003", "Data", () => downloaded = true));
 		ServerChain.Pump(() => downloaded);
-
-		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
-		GameExtern.GetPtr().Stage = 1;
-		Host host = new Host();
-		host.Start("Game");
-		return host;
 	}
 
 	static string Clip(GameObject go)
@@ -45,47 +44,116 @@ public class GrillTests
 		return entry == null ? null : entry.Animation.Name;
 	}
 
+	// GameManager.SelectObject on a pressed object, then dragged over the target (the piece hangs 50
+	// above the pointer): the engine's triggers make the target the drop target ("Selected").
+	static void DragOver(GameManager game, GameObject obj, GameObject target)
+	{
+		game.SelectObject(obj);
+		PlayerLoop.Frame();
+		Vector3 over = target.transform.position;
+		obj.transform.position = new Vector3(over.x, over.y + 50f, obj.transform.position.z);
+		PlayerLoop.Frame();
+		Assert.Same(target, game.m_CollisionObj);
+	}
+
+	static GameObject MakeMeat()
+	{
+		GameObject meat = Object.Instantiate(MyAssetBundle.LoadPrefab("A_0003", "S_3001"));
+		meat.AddComponent<Stuff>().InitStuff(GameExtern.InputSutff(StuffItems.S_3001));
+		return meat;
+	}
+
+	// GrillShop's release over a grill slot (CheckCollisionGrill).
+	static GameObject DropOnSlot(GameManager game, GrillSlot slot)
+	{
+		Assert.True(slot.Collision(game.m_SelectObj.name));
+		game.DeleteSelectObj("success");
+		game.RemoveSelectObj();
+		PlayerLoop.Frame();
+		Transform beef = slot.GetComponentInChildren<SkeletonAnimation>().transform;
+		Assert.Same(slot.transform, beef.parent);
+		Assert.Equal("S_3001_Grill", beef.name);
+		Assert.False(slot.GetComponent<BoxCollider2D>().enabled);
+		return beef.gameObject;
+	}
+
 	[Fact]
-	public void RawMeatOnTheGrillTurnsBlueRareMediumWellDone()
+	public void SteakTurnsBlueRareMediumWellDoneThenBurnsOrIsPlated()
 	{
 		using (var chain = new ServerChain())
 		{
-			Host host = StartGrillRound(chain);
-			// The Game scene's camera, like the town's, shows 1080 units in height.
-			Camera.main.orthographicSize = 540f;
+			EnterGrillArea(chain);
+			ModelManager model = ModelManager.GetInstance();
+			Assert.NotNull(MyAssetBundle.LoadSprite("A_0003", "hall_back_2"));	// the hall's late-round back
 
-			// Stage 1 opens the grill with two slots (M_3001 slot level 1), the plate and meat buttons.
-			GameObject slot = host.Find("M_3001_0");
-			Assert.NotNull(slot.GetComponent<GrillSlot>());
-			Assert.NotNull(host.Find("M_3001_1"));
-			Assert.Equal("wait", Clip(host.Find("Grill(Clone)")));
-			Assert.NotNull(host.Find("UI_B_3001"));
-			host.Wait(2f);	// the ready banner drops in and out, then the round starts
+			// GrillShop.CreateGrillMachine: the grill at the player's levels (slot level 1: two slots).
+			int level = model.GetItemData().GetOperationLv("M_3001");
+			int slots = model.GetItemData().GetSlotLv("M_3001");
+			MachineStruct machine = Extern.m_JsonParse.GetItemInfo(MachineItems.M_3001, level, slots);
+			Grill grill = Object.Instantiate(MyAssetBundle.LoadPrefab("A_0003", "Grill")).AddComponent<Grill>();
+			grill.InitGrill(model, machine);
+			PlayerLoop.Frame();
+			Assert.Equal(2, grill.m_SlotList.Count);
+			Assert.Equal("wait", Clip(grill.gameObject));
+			GrillSlot slot = grill.m_SlotList[0];
+			Assert.Equal("M_3001_0", slot.name);
 
-			host.Drag("UI_S_3001", "M_3001_0");
-			GameObject beef = host.Find("S_3001_Grill");
-			Assert.Same(slot.transform, beef.transform.parent);
-			Assert.False(slot.GetComponent<BoxCollider2D>().enabled);
+			// GrillShop.CollisionObject on UI_S_3001 makes the raw meat and picks it up; it is dragged
+			// onto slot 0 and released there.
+			GameManager game = GameManager.GetPtr();
+			game.InitGame();	// the round's InfoManager (stage 1 of A_0003, bundle text GoodsLayerInfo)
+			GameObject meat = MakeMeat();
+			DragOver(game, meat, slot.gameObject);
+			Assert.Equal(1.1f, slot.transform.localScale.x, 3);
+			GameObject beef = DropOnSlot(game, slot);
 			Assert.Null(GameObject.Find("S_3001"));	// the raw meat was used up
 
-			// Each wait stage lasts the machine's operation time (4 s at level 1), each turn 0.5 s.
+			// Each wait stage lasts the machine's operation time (4 s at level 1), each turn 0.5 s;
+			// well done turns to danger, and after the burn time the steak is burnt waste.
+			Assert.Equal(4, machine.OperationTime);
 			List<string> clips = new List<string>();
 			List<StuffItems> stuffs = new List<StuffItems>();
-			for (float t = 0f; t < 15f; t += 0.05f)
+			List<float> times = new List<float>();
+			float start = Time.time;
+			while (Time.time - start < 40f && (clips.Count == 0 || clips[clips.Count - 1] != "9_fail"))
 			{
 				string clip = Clip(beef);
 				if (clips.Count == 0 || clips[clips.Count - 1] != clip)
 				{
 					clips.Add(clip);
 					stuffs.Add(beef.GetComponent<Stuff>().m_StuffInfo.ID);
+					times.Add(Time.time - start);
 				}
-				host.Wait(0.05f);
+				PlayerLoop.Frame();
 			}
 			Assert.Equal(new[] { "1_blue_wait", "2_blue_rotate", "3_rare_wait", "4_rare_rotate", "5_medium_wait",
-				"6_medium_rotate", "7_welldone_wait" }, clips.ToArray());
+				"6_medium_rotate", "7_welldone_wait", "8_welldone_danger", "9_fail" }, clips.ToArray());
 			Assert.Equal(new[] { StuffItems.S_3001, StuffItems.S_3001, StuffItems.S_3002, StuffItems.S_3002,
-				StuffItems.S_3003, StuffItems.S_3003, StuffItems.S_3004 }, stuffs.ToArray());
+				StuffItems.S_3003, StuffItems.S_3003, StuffItems.S_3004, StuffItems.S_3004, StuffItems.S_3005 }, stuffs.ToArray());
 			Assert.StartsWith("beef", beef.GetComponent<SkeletonAnimation>().skeleton.Skin.Name);
+			float[] stage = { 4f, 0.5f, 4f, 0.5f, 4f, 0.5f, 4f, 8f };	// the last: burn time (machine expire)
+			for (int i = 0; i < stage.Length; i++)
+				Assert.InRange(times[i + 1] - times[i], stage[i] - 0.1f, stage[i] + 0.1f);
+
+			// Slot 1: taken at rare (what stage 1's first guest orders, G_3001) and put on a plate made
+			// as GrillShop.CreateBowl makes it; the plate shows the steak and the slot is free again.
+			GrillSlot slot1 = grill.m_SlotList[1];
+			DragOver(game, MakeMeat(), slot1.gameObject);
+			GameObject beef1 = DropOnSlot(game, slot1);
+			ServerChain.Pump(() => Clip(beef1) == "3_rare_wait");
+			Assert.Equal("S_3002", beef1.name);
+			Bowl plate = Object.Instantiate(MyAssetBundle.LoadPrefab("A_0003", "B_3001")).AddComponent<Bowl>();
+			plate.InitBowl("B_3001", TABLE_TYPE.FIRST, 0, new Vector3(94f, -222f, -161f), Vector3.one, GoodsType.Combine);
+			DragOver(game, beef1, plate.gameObject);
+			Assert.Equal(StuffItems.S_3002, game.CheckCollisionBowl(new List<Bowl> { plate }));
+			game.RemoveSelectObj();
+			PlayerLoop.Frame();
+			Assert.True(beef1 == null);
+			Assert.True(slot1.GetComponent<BoxCollider2D>().enabled);
+			Assert.Equal(GoodsItems.G_3001, plate.m_CompleteGoods);
+			foreach (tk2dSprite layer in plate.GetComponentsInChildren<tk2dSprite>())
+				if (layer.name.StartsWith("Layer_"))
+					Assert.Equal(layer.name == "Layer_0", layer.GetComponent<MeshRenderer>().enabled);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
