@@ -19,6 +19,28 @@ public class Host
 		PlayerLoop.Frame();
 	}
 
+	// The debug screen: the Title chain as a guest up to the touch screen (static data, session,
+	// user info), then the TestUI scene in its place.
+	public void StartTestUI()
+	{
+		Start("Title");
+		Reach("NoBtn");
+		Click("NoBtn");
+		Reach("TouchScreenUI(Clone)");
+		PlayerLoop.LoadLevelNow("TestUI");
+		PlayerLoop.Frame();
+	}
+
+	void Reach(string name)
+	{
+		for (int frame = 0; frame < 900; frame++)
+		{
+			try { Find(name); return; }
+			catch (ArgumentException) { PlayerLoop.Frame(); }
+		}
+		Find(name);
+	}
+
 	public string Command(string line)
 	{
 		string[] words = line.Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
@@ -40,6 +62,9 @@ public class Host
 				return "";
 			case "key":
 				Key(words[1]);
+				return "";
+			case "background":
+				Background(float.Parse(words[1], CultureInfo.InvariantCulture));
 				return "";
 			case "screen":
 				return Screen();
@@ -104,15 +129,27 @@ public class Host
 		PlayerLoop.Frame();
 	}
 
+	// The GUI button with that text (OnGUI), else the NGUI button so named.
 	public bool Click(string name)
 	{
+		if (GUIHost.Click(name))
+		{
+			PlayerLoop.Frame();
+			return true;
+		}
 		bool done = NGUIHost.Click(Find(name));
 		PlayerLoop.Frame();
 		return done;
 	}
 
+	// The GUI text field so named (after its label), else the UIInput so named.
 	public void Type(string name, string text)
 	{
+		if (GUIHost.Type(name, text))
+		{
+			PlayerLoop.Frame();
+			return;
+		}
 		NGUIHost.Type(Find(name), text);
 		PlayerLoop.Frame();
 	}
@@ -125,13 +162,23 @@ public class Host
 		PlayerLoop.Frame();
 	}
 
+	// The app sent to the background for that many seconds, then back (OnApplicationPause true,
+	// false); no frame runs meanwhile, and the game's clock (the server's time) moves on by them.
+	public void Background(float seconds)
+	{
+		PlayerLoop.Broadcast("OnApplicationPause", true);
+		Extern.SetServerTime(Extern.GetCurTime().AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+		PlayerLoop.Broadcast("OnApplicationPause", false);
+		PlayerLoop.Frame();
+	}
+
 	// What is shown: every active object, with its label text, sprite and playing clip.
 	public string Screen()
 	{
 		StringBuilder sb = new StringBuilder();
 		foreach (GameObject root in PlayerLoop.AllRootObjects())
 			Print(root.transform, 0, sb);
-		return sb.ToString();
+		return sb.Append(GUIHost.Describe()).ToString();
 	}
 
 	static void Print(Transform t, int depth, StringBuilder sb)
@@ -146,6 +193,9 @@ public class Host
 		UISprite sprite = go.GetComponent<UISprite>();
 		if (sprite != null && sprite.enabled)
 			sb.Append(" [").Append(sprite.spriteName).Append(']');
+		UITexture texture = go.GetComponent<UITexture>();
+		if (texture != null && texture.enabled && texture.mainTexture != null)
+			sb.Append(" {").Append(texture.mainTexture.name).Append('}');
 		tk2dSprite tk2d = go.GetComponent<tk2dSprite>();
 		if (tk2d != null)
 			sb.Append(" [").Append(tk2d.spriteName).Append(']');

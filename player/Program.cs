@@ -2,15 +2,20 @@ using System;
 using System.IO;
 
 /// <summary>
-/// The start: loads Title, then runs frames and reads the player's commands from standard input.
+/// The start: loads Title (with --test-ui: the debug screen TestUI), then runs frames and reads the
+/// player's commands from standard input.
 /// </summary>
 public static class Program
 {
 	public static int Main(string[] args)
 	{
 		Host host = new Host();
-		host.Start("Title");
-		Console.WriteLine("Title loaded. Commands: wait <s>, tap <name>, drag <from> <to>, click <name>, type <name> <text>, key escape, screen, quit");
+		bool testUI = Array.IndexOf(args, "--test-ui") >= 0;
+		if (testUI)
+			host.StartTestUI();
+		else
+			host.Start("Title");
+		Console.WriteLine((testUI ? "TestUI" : "Title") + " loaded. Commands: wait <s>, tap <name>, drag <from> <to>, click <name>, type <name> <text>, key escape, screen, quit");
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{

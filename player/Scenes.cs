@@ -46,6 +46,10 @@ public static class Scenes
 			case "Game":
 				new GameObject("ThemeManager", typeof(ThemeManager));
 				break;
+			case "TestUI":
+				// The debug screen (player option --test-ui): its OnGUI draws everything.
+				new GameObject("TestUI", typeof(TestUI));
+				break;
 		}
 	}
 }

@@ -168,8 +168,9 @@ public class GameInterface : MonoBehaviour
 		UpdateCoin();
 
 		// Fills the four visible queue slots, each taking the first name from the customer icon
-		// list.
-		for (int i = 0; i < MAX_NEXT_ICON; i++)
+		// list; a round of fewer guests fills only as many (as AddNextCustomerIcon stops on an
+		// empty list).
+		for (int i = 0; i < MAX_NEXT_ICON && CustomerManager.GetPtr().m_CustomerIconList.Count > 0; i++)
 			CreateNextCustomerIcon (i, new Vector3(1.0f, 1.0f, 1.0f));
 	}
 

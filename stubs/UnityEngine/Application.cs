@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (engine of the game): Application (scene loading, paths, platform),
-// Debug, the immediate-mode GUI as no-ops, Android bridge as no-ops, written for this project.
+// Debug, Android bridge as no-ops, written for this project.
 using System;
 using System.IO;
 
@@ -111,19 +111,6 @@ namespace UnityEngine
         public static void LogError(object message, Object context) { Write("[Error] ", message); }
         public static void LogErrorFormat(string format, params object[] args) { Write("[Error] ", string.Format(format, args)); }
         public static void LogException(Exception exception) { Engine.LogException(exception); }
-    }
-
-    // Immediate-mode GUI (only the TestUI debug panel uses it): nothing is drawn, no button is ever
-    // pressed, text fields return their text.
-    public class GUI
-    {
-        public static bool Button(Rect position, string text) { return false; }
-        public static void Label(Rect position, string text) { }
-        public static void Box(Rect position, string text) { }
-        public static string TextField(Rect position, string text) { return text; }
-        public static string TextArea(Rect position, string text) { return text; }
-        public static Vector2 BeginScrollView(Rect position, Vector2 scrollPosition, Rect viewRect) { return scrollPosition; }
-        public static void EndScrollView() { }
     }
 
     public class AndroidJNI

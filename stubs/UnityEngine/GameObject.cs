@@ -66,7 +66,8 @@ namespace UnityEngine
             c.m_GameObject = this;
             m_Components.Add(c);
             BoxCollider2D box = c as BoxCollider2D;
-            if (box != null && m_LastBox != null) { box.m_Size = m_LastBox.m_Size; box.m_Offset = m_LastBox.m_Offset; }
+            // A new box takes the size of the object's last one, even a destroyed one (a box removed and added again).
+            if (box != null && !ReferenceEquals(m_LastBox, null)) { box.m_Size = m_LastBox.m_Size; box.m_Offset = m_LastBox.m_Offset; }
             if (box != null) m_LastBox = box;
             if (m_InScene) Engine.Register(c);
             return c;

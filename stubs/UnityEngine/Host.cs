@@ -6,8 +6,8 @@
 //                                      Step * timeScale); Input edges from the host's mouse/keys; wait
 //                                      for WWW requests in flight (WaitForRequests); Start for new
 //                                      components; Update; Invoke timers due; coroutines due; 2D
-//                                      trigger messages; LateUpdate; end-of-frame and due delayed
-//                                      Destroys; a pending LoadLevel.
+//                                      trigger messages; LateUpdate; OnGUI (GUI.cs); end-of-frame and
+//                                      due delayed Destroys; a pending LoadLevel.
 //   void   RunFor(float seconds)       Frame() until that much game time (Step units) has passed
 //   void   LoadLevelNow(string name)   LoadLevel at once (no frame): destroy non-kept roots, SceneBuilder(name)
 //   Action<string> SceneBuilder        called by LoadLevel after the old scene is destroyed; creates
@@ -65,6 +65,7 @@ namespace UnityEngine
             Engine.RunCoroutines();
             Physics2D.RunTriggers();
             Engine.RunMessage("LateUpdate");
+            GUIHost.RunOnGUI();
             Engine.RunDestroys();
             RunLoad();
         }
@@ -94,6 +95,7 @@ namespace UnityEngine
             Time.Reset();
             Input.Reset();
             Physics2D.Reset();
+            GUIHost.Reset();
             Application.s_PendingLevel = null;
             Application.s_LoadedLevel = "";
             QuitRequested = false;
