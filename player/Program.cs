@@ -15,7 +15,7 @@ public static class Program
 			host.StartTestUI();
 		else
 			host.Start("Title");
-		Console.WriteLine((testUI ? "TestUI" : "Title") + " loaded. Commands: wait <s>, tap <name>, drag <from> <to>, click <name>, type <name> <text>, key escape, screen, quit");
+		Console.WriteLine((testUI ? "TestUI" : "Title") + " loaded. Commands: wait <s>, tap <name>, drag <from> <to>, click <name>, type <name> <text>, key escape, background <s>, screen, quit");
 		string line;
 		while ((line = Console.ReadLine()) != null)
 		{

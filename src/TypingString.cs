@@ -46,11 +46,10 @@ public class TypingString : MonoBehaviour
 		m_Count = m_OrgString.Length;
 	}
 
+	// The typed text's balloon is done with: it goes with its text.
 	public void DeleteTypingString()
 	{
-		m_OrgString = string.Empty;
-		m_Count = 0f;
-		m_IsTyping = false;
+		Destroy(gameObject);
 	}
 
 	void Update()

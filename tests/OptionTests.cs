@@ -22,6 +22,7 @@ public class OptionTests
 	// the daily calendar.
 	static Host EnterTown(ServerChain chain)
 	{
+		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
 		chain.LoadStaticData();
 		Errors error;
 		JSONNode user = chain.Send(Cmds.USER_INFO, out error);

@@ -16,6 +16,7 @@ public class RoundTests
 	// (Extern.GoScene(GAME)).
 	static Host EnterRound(ServerChain chain)
 	{
+		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
 		chain.LoadStaticData();
 		Errors error;
 		JSONNode user = chain.Send(Cmds.USER_INFO, out error);

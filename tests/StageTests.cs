@@ -8,7 +8,7 @@ using Xunit;
 // logs in, enters the town, taps the grill restaurant (A_0003) and is taken through the bundle
 // download and the fade to the stage map; the side menus, the carousel and the popups are then
 // driven with the player's own commands (Host.Tap / Click / mouse frames), on the server and CDN
-// stand-in. C13 (the stage-map tutorials) is not covered: the tutorial data (ui_tuto) is empty.
+// stand-in. C13 (the stage-map tutorials) is in TutorialTests; here the tutorials are skipped.
 [Collection("engine")]
 public class StageTests
 {
@@ -16,6 +16,7 @@ public class StageTests
 	// restaurant; returns once the stage map's side menus stand.
 	static Host EnterStageMap(ServerChain chain, Func<bool> whileLoading = null)
 	{
+		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
 		chain.LoadStaticData();
 		Errors error;
 		JSONNode user = chain.Send(Cmds.USER_INFO, out error);

@@ -21,6 +21,7 @@ public class TownTests
 	// Logs in as TitleManager does, loads World and runs frames until the town takes clicks.
 	static Host EnterTown(ServerChain chain, params string[] stageInfoOf)
 	{
+		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
 		chain.LoadStaticData();
 		Errors error;
 		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
@@ -63,7 +64,7 @@ public class TownTests
 			Host host = EnterTown(chain, "A_0003");
 			host.Tap("Shop_A_0004");
 			host.Wait(2f);
-			Assert.Equal("Steak Grill(8/9)", Text(host, "PreviousStarCount"));
+			Assert.Equal("Steak Grill(8/12)", Text(host, "PreviousStarCount"));
 			Assert.False(host.Find("OpenBtn_0").GetComponent<UIButton>().isEnabled);
 			Assert.True(host.Click("OpenBtn_3"));
 			Assert.True(host.Click("YesBtn"));
@@ -349,6 +350,7 @@ public class TownTests
 			host.Wait(1f);
 			Assert.NotNull(GameObject.Find("FriendsInvitePopup(Clone)"));
 			Assert.Empty(PlayerLoop.Exceptions);
+			Facebook.Unity.FB.LogOut();	// the stand-in's identity outlives the engine's reset
 		}
 	}
 

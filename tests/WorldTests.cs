@@ -11,6 +11,7 @@ public class WorldTests
 	// scene from the player's scene table and runs frames until the town takes clicks.
 	static Host EnterTown(ServerChain chain)
 	{
+		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
 		chain.LoadStaticData();
 		Errors error;
 		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
