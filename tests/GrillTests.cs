@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using GameServerStandIn;
 using SimpleJSON;
 using UnityEngine;
 using Xunit;
@@ -154,6 +155,107 @@ public class GrillTests
 			foreach (tk2dSprite layer in plate.GetComponentsInChildren<tk2dSprite>())
 				if (layer.name.StartsWith("Layer_"))
 					Assert.Equal(layer.name == "Layer_0", layer.GetComponent<MeshRenderer>().enabled);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
+
+	// A returning player who cleared the stages before the given one (the stage data then opens its
+	// items, as STAGE_INFO's reply does); logs in, downloads the bundle and starts the stage as
+	// StartPopup does (Extern.GoScene(GAME)); returns once the ready banner has left.
+	static PlayerRecord Returning(string id, int stage)
+	{
+		var p = new PlayerRecord { Id = id, Coin = 1200, Gem = 10, Ticket = 3, DailyId = 0, DailyDate = System.DateTime.UtcNow.ToString("yyyy-MM-dd") };
+		p.OpenAreas.Add("A_0003");
+		for (int i = 1; i < stage; i++)
+			p.StagesOf("A_0003")[i] = new StageRecord { Score = 500, Star = 3 };
+		return p;
+	}
+
+	static Host EnterRound(ServerChain chain, int stage)
+	{
+		TutorialSkipper.Add();
+		EnterGrillArea(chain);
+		Object.DontDestroyOnLoad(GameObject.Find("MyAssetBundle"));
+		GameExtern.GetPtr().Stage = stage;
+		PlayerLoop.SceneBuilder = Scenes.Build;
+		Extern.GoScene(SCENE.GAME);
+		Host host = new Host();
+		host.Wait(1.6f);
+		return host;
+	}
+
+	static Customer SeatedGuest(string id)
+	{
+		ServerChain.Pump(() => GameObject.Find(id + "(Clone)") != null
+			&& GameObject.Find(id + "(Clone)").GetComponent<Customer>().m_State == CUSTOMER_STATE.WAIT);
+		return GameObject.Find(id + "(Clone)").GetComponent<Customer>();
+	}
+
+	// A3-2: stage 3 opens the auto wine (one at slot level 1). It pours by itself; the glass (a Bowl
+	// holding S_3012, G_3038) served to stage 3's second guest, who ordered G_3038, restarts it.
+	[Fact]
+	public void AutoWinePoursAGlassByItselfAndServingItRestartsIt()
+	{
+		using (var chain = new ServerChain(null, Returning("100051", 3)))
+		{
+			Host host = EnterRound(chain, 3);
+			GameObject wine = host.Find("M_3002");
+			ServerChain.Pump(() => Clip(wine) == "4_complete_lv1");
+			Bowl glass = wine.GetComponentInChildren<Bowl>();
+			Assert.Equal("B_0000", glass.name);
+			Assert.Equal(GoodsItems.G_3038, glass.m_CompleteGoods);
+
+			Customer guest = SeatedGuest("C_0001");
+			Assert.Equal(new[] { GoodsItems.G_3038 }, guest.m_OrderList.ToArray());
+			host.Drag("M_3002/B_0000", "C_0001(Clone)");
+			Assert.Empty(guest.m_OrderList);
+			Assert.True(glass == null);
+
+			// The next glass: start, the play clip slowed to the operation time, end, then the glass.
+			List<string> clips = new List<string>();
+			List<float> times = new List<float>();
+			ServerChain.Pump(() =>
+			{
+				string clip = Clip(wine);
+				if (clips.Count == 0 || clips[clips.Count - 1] != clip) { clips.Add(clip); times.Add(Time.time); }
+				return clip == "4_complete_lv1";
+			});
+			Assert.Equal(new[] { "1_start_lv1", "2_play_lv1", "3_end_lv1", "4_complete_lv1" }, clips.ToArray());
+			int operation = Extern.m_JsonParse.GetItemInfo(MachineItems.M_3002, 1, 1).OperationTime;
+			Assert.InRange(times[2] - times[1], operation - 0.1f, operation + 0.1f);
+			Assert.Equal(GoodsItems.G_3038, wine.GetComponentInChildren<Bowl>().m_CompleteGoods);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
+
+	// A3-3: stage 5 opens the fried onion (one onion table at slot level 1). A press fries it for half
+	// the operation time, then the second half; the onion (a Bowl holding S_3014, G_3039) lands on
+	// the onion table and is served to the guest who ordered it.
+	[Fact]
+	public void FriedOnionPressedFriesAndServesAnOnion()
+	{
+		using (var chain = new ServerChain(null, Returning("100052", 5)))
+		{
+			Host host = EnterRound(chain, 5);
+			GameObject onion = host.Find("M_3003");
+			Assert.Equal("1_wait_lv1", Clip(onion));
+			host.Tap("M_3003");
+			float start = Time.time;
+			Assert.Equal("2_play_lv1", Clip(onion));
+			int half = Extern.m_JsonParse.GetItemInfo(MachineItems.M_3003, 1, 1).OperationTime / 2;
+			ServerChain.Pump(() => Clip(onion) == "3_play_lv1");
+			Assert.InRange(Time.time - start, half - 0.1f, half + 0.1f);
+			ServerChain.Pump(() => Clip(onion) == "1_wait_lv1");
+			Assert.InRange(Time.time - start, 2 * half - 0.1f, 2 * half + 0.1f);
+			Bowl fried = host.Find("B_0000").GetComponent<Bowl>();
+			Assert.Equal(GoodsItems.G_3039, fried.m_CompleteGoods);
+			Assert.Equal(new Vector3(655f, -295f, -161f), fried.transform.position);
+
+			Customer guest = SeatedGuest("C_1003");
+			Assert.Contains(GoodsItems.G_3039, guest.m_OrderList);
+			host.Drag("B_0000", "C_1003(Clone)");
+			Assert.DoesNotContain(GoodsItems.G_3039, guest.m_OrderList);
+			Assert.True(fried == null);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}

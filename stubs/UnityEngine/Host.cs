@@ -5,8 +5,9 @@
 //   void   Frame()                     one frame, in this order: advance Time (frameCount, deltaTime =
 //                                      Step * timeScale); Input edges from the host's mouse/keys; wait
 //                                      for WWW requests in flight (WaitForRequests); Start for new
-//                                      components; Update; Invoke timers due; coroutines due; 2D
-//                                      trigger messages; LateUpdate; OnGUI (GUI.cs); end-of-frame and
+//                                      components; 2D trigger messages (physics, as in Unity, before
+//                                      Update); Update; Invoke timers due; coroutines due;
+//                                      LateUpdate; OnGUI (GUI.cs); end-of-frame and
 //                                      due delayed Destroys; a pending LoadLevel.
 //   void   RunFor(float seconds)       Frame() until that much game time (Step units) has passed
 //   void   LoadLevelNow(string name)   LoadLevel at once (no frame): destroy non-kept roots, SceneBuilder(name)
@@ -60,10 +61,10 @@ namespace UnityEngine
             Input.BeginFrame();
             if (WaitForRequests) WWW.WaitAll(HttpTimeoutMs);
             Engine.RunStarts();
+            Physics2D.RunTriggers();
             Engine.RunMessage("Update");
             Engine.RunInvokes();
             Engine.RunCoroutines();
-            Physics2D.RunTriggers();
             Engine.RunMessage("LateUpdate");
             GUIHost.RunOnGUI();
             Engine.RunDestroys();
