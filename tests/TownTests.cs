@@ -354,6 +354,42 @@ public class TownTests
 		}
 	}
 
+	// W11: a ticket a friend sent waits on the bench; the receive popup lists its sender, and
+	// accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request from Facebook.
+	[Fact]
+	public void ReceivingAFriendsGiftTicket()
+	{
+		using (var chain = new ServerChain(returning: Returning(1200)))
+		{
+			Host host = EnterTown(chain);
+			host.Tap("FaceBookBench(Clone)");
+			host.Wait(0.5f);
+			Assert.True(host.Click("YesBtn"));
+			host.Wait(1f);
+			Assert.True(host.Click("OkBtn"));
+			host.Wait(1f);
+			JSONClass request = new JSONClass();
+			request["id"] = "5001";
+			request["data"] = "ticket";
+			request["from"]["id"] = "10001";
+			request["from"]["name"] = "Alex Baker";
+			Facebook.Unity.FB.ReceivedRequests.Add(request);
+
+			host = EnterTown(chain);
+			Assert.Equal("facebook_wait_new", Clip(GameObject.Find("FaceBookBench(Clone)")));
+			host.Tap("FaceBookBench(Clone)");
+			host.Wait(1f);
+			Assert.Equal("Alex Baker x1", Text(host, "cell_0/Name"));
+			Assert.True(host.Click("OkBtn"));
+			host.Wait(1f);
+			Assert.Equal("4", Text(host, "UserMoneyUI(Clone)/TicketBack/Ticket"));
+			Assert.Equal(0, Facebook.Unity.FB.ReceivedRequests.Count);
+			Assert.Null(GameObject.Find("FriendsReceivePopup(Clone)"));
+			Assert.Empty(PlayerLoop.Exceptions);
+			Facebook.Unity.FB.LogOut();
+		}
+	}
+
 	// W16: the traffic light and a sign play their touch clip and go back to waiting.
 	[Fact]
 	public void DecorativeTaps()

@@ -113,6 +113,10 @@ namespace Facebook.Unity
         private static bool s_Initialized;
         private static int s_Counter;
 
+        // Requests that friends sent to the local player ({id, data, from: {id, name}}): none here,
+        // as no one else plays; only a test's own call adds one. DELETE /<id> removes it.
+        public static readonly JSONArray ReceivedRequests = new JSONArray();
+
         public static bool IsInitialized { get { return s_Initialized; } }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
 
@@ -159,6 +163,8 @@ namespace Facebook.Unity
                 JSONNode json;
                 if (method == HttpMethod.DELETE)
                 {
+                    for (int i = ReceivedRequests.Count - 1; i >= 0; i--)
+                        if (ReceivedRequests[i]["id"].Value == path) ReceivedRequests.Remove(i);
                     json = new JSONClass();
                     json["success"] = "true";
                 }
@@ -170,10 +176,15 @@ namespace Facebook.Unity
                 {
                     json = Friends();
                 }
-                else if (path == "me/invitable_friends" || path == "me/apprequests")
+                else if (path == "me/invitable_friends")
                 {
                     json = new JSONClass();
                     json["data"] = new JSONArray();
+                }
+                else if (path == "me/apprequests")
+                {
+                    json = new JSONClass();
+                    json["data"] = JSON.Parse(ReceivedRequests.ToString());
                 }
                 else
                 {
