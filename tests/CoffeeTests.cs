@@ -36,26 +36,7 @@ public class CoffeeTests
 	// ThemeManager.Start and CoffeeShop.InitCoffeeShop do, without the round's opening.
 	static Host EnterCoffeeShop(ServerChain chain, int stage, params InGameItems[] boosters)
 	{
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0001");
-		Assert.Equal(Errors.NO_ERROR, error);
-		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0001");
-		Assert.Equal(Errors.NO_ERROR, error);
-		GameExtern.GetPtr().AreaItem = AreaItems.A_0001;
-		GameExtern.GetPtr().Stage = stage;
-		GameExtern.GetPtr().m_UseItemList.Clear();
-		GameExtern.GetPtr().m_UseItemList.AddRange(boosters);
-
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0001", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
+		chain.EnterArea(AreaItems.A_0001, stage, boosters);
 
 		GameObject camera = new GameObject("Main Camera", typeof(Camera));
 		camera.tag = "MainCamera";

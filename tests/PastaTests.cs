@@ -28,26 +28,7 @@ public class PastaTests
 	// start popup would have bought and loads the Game scene until the round plays.
 	static PastaShop EnterRound(ServerChain chain, int stage, params InGameItems[] boosters)
 	{
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0002");
-		Assert.Equal(Errors.NO_ERROR, error);
-		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0002");
-		Assert.Equal(Errors.NO_ERROR, error);
-		GameExtern.GetPtr().AreaItem = AreaItems.A_0002;
-		GameExtern.GetPtr().Stage = stage;
-		GameExtern.GetPtr().m_UseItemList.Clear();
-		GameExtern.GetPtr().m_UseItemList.AddRange(boosters);
-
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0002", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
+		chain.EnterArea(AreaItems.A_0002, stage, boosters);
 
 		new Host().Start("Game");
 		ServerChain.Pump(() => GameObject.Find("GameUI(Clone)") != null);

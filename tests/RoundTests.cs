@@ -12,9 +12,9 @@ using Xunit;
 public class RoundTests
 {
 	// Logs in, buys the free first restaurant as the town does, asks its item and stage data as the
-	// stage map does and downloads its bundle, then starts stage 1 as StartPopup.ClickStart does
+	// stage map does and downloads its bundle, then starts the stage (1 unless given) as StartPopup.ClickStart does
 	// (Extern.GoScene(GAME)).
-	static Host EnterRound(ServerChain chain)
+	internal static Host EnterRound(ServerChain chain, int stage = 1)
 	{
 		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
 		chain.LoadStaticData();
@@ -35,7 +35,7 @@ public class RoundTests
 		ServerChain.Pump(() => downloaded);
 
 		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
-		GameExtern.GetPtr().Stage = 1;
+		GameExtern.GetPtr().Stage = stage;
 		PlayerLoop.SceneBuilder = Scenes.Build;
 		Extern.GoScene(SCENE.GAME);
 		Host host = new Host();

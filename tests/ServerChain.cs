@@ -68,6 +68,32 @@ public sealed class ServerChain : IDisposable
 			throw new TimeoutException("not done after 600 frames; " + string.Join("; ", PlayerLoop.Exceptions));
 	}
 
+	// Logs in, asks the area's items and stages as the stage map does, sets the stage and the
+	// boosters the start popup would have bought, and downloads the area's bundle as the town does.
+	public void EnterArea(AreaItems area, int stage, params InGameItems[] boosters)
+	{
+		LoadStaticData();
+		Errors error;
+		JSONNode user = Send(Cmds.USER_INFO, out error);
+		LocalData.GetInstance().SetServerHashs(user["hash"]);
+		Send(Cmds.AREA_INFO, out error);
+		Send(Cmds.ITEM_INFO, out error, "area_id", area.ToString());
+		Xunit.Assert.Equal(Errors.NO_ERROR, error);
+		Send(Cmds.STAGE_INFO, out error, "area_id", area.ToString());
+		Xunit.Assert.Equal(Errors.NO_ERROR, error);
+		GameExtern.GetPtr().AreaItem = area;
+		GameExtern.GetPtr().Stage = stage;
+		GameExtern.GetPtr().m_UseItemList.Clear();
+		GameExtern.GetPtr().m_UseItemList.AddRange(boosters);
+
+		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
+		bool manifest = false, downloaded = false;
+		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
+		Pump(() => manifest);
+		bundle.StartCoroutine(bundle.DownloadAssetBundle(area.ToString(), "Data", () => downloaded = true));
+		Pump(() => downloaded);
+	}
+
 	// A copy of cdn/ whose data folder the test may change.
 	public static string CopyCdn()
 	{

@@ -12,36 +12,6 @@ using Xunit;
 [Collection("engine")]
 public class SpecialGuestTests
 {
-	// As RoundTests.EnterRound, for stage 5.
-	static Host EnterStage5(ServerChain chain)
-	{
-		TutorialSkipper.Add();
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.AREA_BUY, out error, "area_id", "A_0003", "open_type", "1");
-		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0003");
-		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0003");
-		Assert.Equal(Errors.NO_ERROR, error);
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		Object.DontDestroyOnLoad(bundle.gameObject);
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0003", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
-
-		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
-		GameExtern.GetPtr().Stage = 5;
-		PlayerLoop.SceneBuilder = Scenes.Build;
-		Extern.GoScene(SCENE.GAME);
-		Host host = new Host();
-		host.Wait(0.1f);
-		return host;
-	}
-
 	static Customer Guest(string id)
 	{
 		GameObject go = GameObject.Find(id + "(Clone)");
@@ -76,7 +46,7 @@ public class SpecialGuestTests
 	{
 		using (var chain = new ServerChain())
 		{
-			Host host = EnterStage5(chain);
+			Host host = RoundTests.EnterRound(chain, 5);
 			host.Wait(1.5f);
 			host.Tap("M_3003");	// the fryer: fried onions (G_3039) on its table as B_0000
 			ServerChain.Pump(() => Waiting("C_1003") && Object.FindObjectsOfType<Bowl>().Any(b => b.m_CompleteGoods == GoodsItems.G_3039));

@@ -16,26 +16,7 @@ public class SushiTests
 	// map does, downloads the bundle as the town does and loads the Game scene.
 	static void PlaySushiRound(ServerChain chain, int stage, params InGameItems[] boosters)
 	{
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0004");
-		Assert.Equal(Errors.NO_ERROR, error);
-		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0004");
-		Assert.Equal(Errors.NO_ERROR, error);
-		GameExtern.GetPtr().AreaItem = AreaItems.A_0004;
-		GameExtern.GetPtr().Stage = stage;
-		GameExtern.GetPtr().m_UseItemList.Clear();
-		GameExtern.GetPtr().m_UseItemList.AddRange(boosters);
-
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0004", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
+		chain.EnterArea(AreaItems.A_0004, stage, boosters);
 
 		PlayerLoop.SceneBuilder = Scenes.Build;
 		PlayerLoop.LoadLevelNow("Game");
