@@ -15,30 +15,6 @@ using Xunit;
 [Collection("engine")]
 public class GrillTests
 {
-	// Logs in as the title does, asks the item and stage data of A_0003 as the stage map does and
-	// downloads the area's bundle as the town does.
-	static void EnterGrillArea(ServerChain chain)
-	{
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0003");
-		Assert.Equal(Errors.NO_ERROR, error);
-		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0003");
-		Assert.Equal(Errors.NO_ERROR, error);
-		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
-		GameExtern.GetPtr().Stage = 1;
-
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0003", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
-	}
-
 	static string Clip(GameObject go)
 	{
 		Spine.TrackEntry entry = go.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(0);
@@ -83,7 +59,7 @@ public class GrillTests
 	{
 		using (var chain = new ServerChain())
 		{
-			EnterGrillArea(chain);
+			chain.EnterArea(AreaItems.A_0003, 1);
 			ModelManager model = ModelManager.GetInstance();
 			Assert.NotNull(MyAssetBundle.LoadSprite("A_0003", "hall_back_2"));	// the hall's late-round back
 
@@ -174,7 +150,7 @@ public class GrillTests
 	static Host EnterRound(ServerChain chain, int stage)
 	{
 		TutorialSkipper.Add();
-		EnterGrillArea(chain);
+		chain.EnterArea(AreaItems.A_0003, 1);
 		Object.DontDestroyOnLoad(GameObject.Find("MyAssetBundle"));
 		GameExtern.GetPtr().Stage = stage;
 		PlayerLoop.SceneBuilder = Scenes.Build;

@@ -23,12 +23,7 @@ public class OptionTests
 	static Host EnterTown(ServerChain chain)
 	{
 		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.QUEST, out error);
+		chain.LogIn();
 		// As the title goes to the town (Extern.GoScene sets the scene the back key and the pause read).
 		PlayerLoop.SceneBuilder = Scenes.Build;
 		Extern.GoScene(SCENE.WORLD, SCENE.TITLE);

@@ -17,22 +17,13 @@ public class RoundTests
 	internal static Host EnterRound(ServerChain chain, int stage = 1)
 	{
 		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
-		chain.LoadStaticData();
+		chain.LogIn();
 		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
 		chain.Send(Cmds.AREA_BUY, out error, "area_id", "A_0003", "open_type", "1");
 		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0003");
 		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0003");
 		Assert.Equal(Errors.NO_ERROR, error);
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		Object.DontDestroyOnLoad(bundle.gameObject);
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0003", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
+		Object.DontDestroyOnLoad(chain.DownloadBundle(AreaItems.A_0003).gameObject);
 
 		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
 		GameExtern.GetPtr().Stage = stage;

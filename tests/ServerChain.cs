@@ -68,15 +68,47 @@ public sealed class ServerChain : IDisposable
 			throw new TimeoutException("not done after 600 frames; " + string.Join("; ", PlayerLoop.Exceptions));
 	}
 
-	// Logs in, asks the area's items and stages as the stage map does, sets the stage and the
-	// boosters the start popup would have bought, and downloads the area's bundle as the town does.
-	public void EnterArea(AreaItems area, int stage, params InGameItems[] boosters)
+	// The title's login as TitleManager runs it: the tables, USER_INFO (its hashes kept),
+	// AREA_INFO and QUEST.
+	public void LogIn()
 	{
 		LoadStaticData();
 		Errors error;
 		JSONNode user = Send(Cmds.USER_INFO, out error);
 		LocalData.GetInstance().SetServerHashs(user["hash"]);
 		Send(Cmds.AREA_INFO, out error);
+		Send(Cmds.QUEST, out error);
+	}
+
+	// Logs in, then loads the World scene from the player's scene table and runs frames until the
+	// town takes clicks.
+	public Host EnterTown()
+	{
+		LogIn();
+		Host host = new Host();
+		host.Start("World");
+		Pump(() => WorldManager.GetPtr().m_bEnableClick);
+		return host;
+	}
+
+	// The area's bundle as the town gets it: the manifest, then the download through MyAssetBundle.
+	public MyAssetBundle DownloadBundle(AreaItems area)
+	{
+		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
+		bool manifest = false, downloaded = false;
+		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
+		Pump(() => manifest);
+		bundle.StartCoroutine(bundle.DownloadAssetBundle(area.ToString(), "Data", () => downloaded = true));
+		Pump(() => downloaded);
+		return bundle;
+	}
+
+	// Logs in, asks the area's items and stages as the stage map does, sets the stage and the
+	// boosters the start popup would have bought, and downloads the area's bundle.
+	public void EnterArea(AreaItems area, int stage, params InGameItems[] boosters)
+	{
+		LogIn();
+		Errors error;
 		Send(Cmds.ITEM_INFO, out error, "area_id", area.ToString());
 		Xunit.Assert.Equal(Errors.NO_ERROR, error);
 		Send(Cmds.STAGE_INFO, out error, "area_id", area.ToString());
@@ -85,13 +117,7 @@ public sealed class ServerChain : IDisposable
 		GameExtern.GetPtr().Stage = stage;
 		GameExtern.GetPtr().m_UseItemList.Clear();
 		GameExtern.GetPtr().m_UseItemList.AddRange(boosters);
-
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle(area.ToString(), "Data", () => downloaded = true));
-		Pump(() => downloaded);
+		DownloadBundle(area);
 	}
 
 	// A copy of cdn/ whose data folder the test may change.

@@ -17,15 +17,7 @@ public class StageTests
 	static Host EnterStageMap(ServerChain chain, Func<bool> whileLoading = null)
 	{
 		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.QUEST, out error);
-		Host host = new Host();
-		host.Start("World");
-		ServerChain.Pump(() => WorldManager.GetPtr().m_bEnableClick);
+		Host host = chain.EnterTown();
 		if (GameObject.Find("DailyRewardPopup(Clone)") != null)
 		{
 			host.Wait(5f);

@@ -22,12 +22,8 @@ public class TownTests
 	static Host EnterTown(ServerChain chain, params string[] stageInfoOf)
 	{
 		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
-		chain.LoadStaticData();
+		chain.LogIn();
 		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.QUEST, out error);
 		foreach (string area in stageInfoOf)
 			chain.Send(Cmds.STAGE_INFO, out error, "area_id", area);
 		UnityEngine.Random.InitState(3);	// where the strolling guests stand

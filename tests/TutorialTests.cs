@@ -13,37 +13,19 @@ public class TutorialTests
 	// Logs in as TitleManager does and loads the town; returns once it takes clicks.
 	static Host EnterTown(ServerChain chain)
 	{
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.QUEST, out error);
-		Host host = new Host();
-		host.Start("World");
-		ServerChain.Pump(() => WorldManager.GetPtr().m_bEnableClick);
-		return host;
+		return chain.EnterTown();
 	}
 
 	// Logs in, asks A_0003's data as the stage map does, downloads its bundle and starts the stage as
 	// StartPopup.ClickStart does.
 	static Host EnterRound(ServerChain chain, int stage)
 	{
-		chain.LoadStaticData();
+		chain.LogIn();
 		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
 		chain.Send(Cmds.AREA_BUY, out error, "area_id", "A_0003", "open_type", "0");
 		chain.Send(Cmds.ITEM_INFO, out error, "area_id", "A_0003");
 		chain.Send(Cmds.STAGE_INFO, out error, "area_id", "A_0003");
-		MyAssetBundle bundle = new GameObject("MyAssetBundle").AddComponent<MyAssetBundle>();
-		UnityEngine.Object.DontDestroyOnLoad(bundle.gameObject);
-		bool manifest = false, downloaded = false;
-		bundle.StartCoroutine(bundle.InitMyAssetBundle(() => manifest = true));
-		ServerChain.Pump(() => manifest);
-		bundle.StartCoroutine(bundle.DownloadAssetBundle("A_0003", "Data", () => downloaded = true));
-		ServerChain.Pump(() => downloaded);
+		UnityEngine.Object.DontDestroyOnLoad(chain.DownloadBundle(AreaItems.A_0003).gameObject);
 		GameExtern.GetPtr().AreaItem = AreaItems.A_0003;
 		GameExtern.GetPtr().Stage = stage;
 		PlayerLoop.SceneBuilder = Scenes.Build;

@@ -12,16 +12,7 @@ public class WorldTests
 	static Host EnterTown(ServerChain chain)
 	{
 		TutorialSkipper.Add();	// past the new player's tutorials (TutorialTests)
-		chain.LoadStaticData();
-		Errors error;
-		JSONNode user = chain.Send(Cmds.USER_INFO, out error);
-		LocalData.GetInstance().SetServerHashs(user["hash"]);
-		chain.Send(Cmds.AREA_INFO, out error);
-		chain.Send(Cmds.QUEST, out error);
-		Host host = new Host();
-		host.Start("World");
-		ServerChain.Pump(() => WorldManager.GetPtr().m_bEnableClick);
-		return host;
+		return chain.EnterTown();
 	}
 
 	static string Clip(string name)
