@@ -10,7 +10,6 @@ public class Sound : MonoBehaviour
 
 	private AudioSource m_Source;
 	private SOUND_STAGE m_State = SOUND_STAGE.NONE;
-	public SOUND_TYPE m_Type;
 
 	public static Sound Play(SND snd)
 	{
@@ -26,7 +25,6 @@ public class Sound : MonoBehaviour
 
 		GameObject obj = new GameObject(snd.ToString());
 		Sound sound = obj.AddComponent<Sound>();
-		sound.m_Type = type;
 		sound.m_Source = obj.AddComponent<AudioSource>();
 		sound.m_Source.clip = AudioClip.Create(snd.ToString(), 1, 1, 44100, false);
 		sound.m_Source.loop = loop;
