@@ -43,25 +43,10 @@ namespace Kernys.Bson
         public BSONValue(long v) { m_ValueType = ValueType.Int64; m_Int64 = v; }
 
         public ValueType valueType { get { return m_ValueType; } }
-        public bool isNone { get { return m_ValueType == ValueType.None; } }
 
         private InvalidCastException Mismatch(string wanted)
         {
             return new InvalidCastException("BSON value of type " + m_ValueType + " read as " + wanted);
-        }
-
-        public double doubleValue
-        {
-            get
-            {
-                switch (m_ValueType)
-                {
-                    case ValueType.Double: return m_Double;
-                    case ValueType.Int32: return m_Int32;
-                    case ValueType.Int64: return m_Int64;
-                }
-                throw Mismatch("double");
-            }
         }
 
         public int int32Value
@@ -75,53 +60,6 @@ namespace Kernys.Bson
                     case ValueType.Double: return (int)m_Double;
                 }
                 throw Mismatch("int32");
-            }
-        }
-
-        public long int64Value
-        {
-            get
-            {
-                switch (m_ValueType)
-                {
-                    case ValueType.Int64: return m_Int64;
-                    case ValueType.Int32: return m_Int32;
-                    case ValueType.Double: return (long)m_Double;
-                }
-                throw Mismatch("int64");
-            }
-        }
-
-        public byte[] binaryValue
-        {
-            get
-            {
-                if (m_ValueType == ValueType.Binary) return m_Binary;
-                throw Mismatch("binary");
-            }
-        }
-
-        public DateTime dateTimeValue
-        {
-            get
-            {
-                if (m_ValueType == ValueType.UTCDateTime) return m_DateTime;
-                throw Mismatch("datetime");
-            }
-        }
-
-        public bool boolValue
-        {
-            get
-            {
-                switch (m_ValueType)
-                {
-                    case ValueType.Boolean: return m_Bool;
-                    case ValueType.Int32: return m_Int32 != 0;
-                    case ValueType.Int64: return m_Int64 != 0;
-                    case ValueType.Double: return m_Double != 0;
-                }
-                throw Mismatch("bool");
             }
         }
 
@@ -171,13 +109,8 @@ namespace Kernys.Bson
         public static implicit operator BSONValue(string v) { return new BSONValue(v); }
         public static implicit operator BSONValue(bool v) { return new BSONValue(v); }
 
-        public static implicit operator double(BSONValue v) { return v.doubleValue; }
         public static implicit operator int(BSONValue v) { return v.int32Value; }
-        public static implicit operator long(BSONValue v) { return v.int64Value; }
-        public static implicit operator byte[](BSONValue v) { return v.binaryValue; }
-        public static implicit operator DateTime(BSONValue v) { return v.dateTimeValue; }
         public static implicit operator string(BSONValue v) { return v == null ? null : v.stringValue; }
-        public static implicit operator bool(BSONValue v) { return v.boolValue; }
     }
 
     public class BSONObject : BSONValue, IEnumerable<KeyValuePair<string, BSONValue>>

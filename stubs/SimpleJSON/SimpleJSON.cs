@@ -26,7 +26,6 @@ namespace SimpleJSON
         public virtual string Value { get { return ""; } set { } }
         public virtual int Count { get { return 0; } }
         public virtual IEnumerable<string> Keys { get { return new string[0]; } }
-        public virtual IEnumerable<JSONNode> Childs { get { yield break; } }
 
         public virtual void Add(string aKey, JSONNode aItem) { }
         public virtual void Add(JSONNode aItem) { Add("", aItem); }
@@ -46,12 +45,6 @@ namespace SimpleJSON
             set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
         }
 
-        public virtual double AsDouble
-        {
-            get { double v; return double.TryParse(Value, NumberStyles.Float, CultureInfo.InvariantCulture, out v) ? v : 0.0; }
-            set { Value = value.ToString("R", CultureInfo.InvariantCulture); }
-        }
-
         public virtual bool AsBool
         {
             get { bool v; return bool.TryParse(Value, out v) ? v : AsInt != 0; }
@@ -59,7 +52,6 @@ namespace SimpleJSON
         }
 
         public virtual JSONArray AsArray { get { return this as JSONArray; } }
-        public virtual JSONClass AsObject { get { return this as JSONClass; } }
 
         public override string ToString() { return "\"\""; }
 
@@ -249,10 +241,6 @@ namespace SimpleJSON
         private string m_Data;
 
         public JSONData(string aData) { m_Data = aData ?? ""; }
-        public JSONData(int aData) { AsInt = aData; }
-        public JSONData(float aData) { AsFloat = aData; }
-        public JSONData(double aData) { AsDouble = aData; }
-        public JSONData(bool aData) { AsBool = aData; }
 
         public override string Value { get { return m_Data; } set { m_Data = value ?? ""; } }
         public override string ToString() { return Quote(m_Data); }
@@ -283,7 +271,6 @@ namespace SimpleJSON
         }
 
         public override int Count { get { return m_List.Count; } }
-        public override IEnumerable<JSONNode> Childs { get { return new List<JSONNode>(m_List); } }
 
         public override void Add(string aKey, JSONNode aItem) { m_List.Add(aItem); }
 
@@ -345,16 +332,6 @@ namespace SimpleJSON
         public override int Count { get { return m_Order.Count; } }
         public override IEnumerable<string> Keys { get { return new List<string>(m_Order); } }
 
-        public override IEnumerable<JSONNode> Childs
-        {
-            get
-            {
-                List<JSONNode> l = new List<JSONNode>();
-                foreach (string k in m_Order) l.Add(m_Dict[k]);
-                return l;
-            }
-        }
-
         // An existing key is replaced in place; a null or empty key gets a fresh unique key.
         public override void Add(string aKey, JSONNode aItem)
         {
@@ -408,7 +385,7 @@ namespace SimpleJSON
     }
 
     // What an indexer returns for a missing key or index: == null, Value "", AsInt 0, Count 0. Writing
-    // through it (node["a"]["b"] = "x", Add, Value/As* setters, AsArray/AsObject) creates the entry in
+    // through it (node["a"]["b"] = "x", Add, Value/As* setters, AsArray) creates the entry in
     // the parent, the parent itself being created first when it is lazy too.
     internal class JSONLazyCreator : JSONNode
     {
@@ -462,11 +439,6 @@ namespace SimpleJSON
         public override JSONArray AsArray
         {
             get { return m_Made != null ? m_Made as JSONArray : Make(new JSONArray()); }
-        }
-
-        public override JSONClass AsObject
-        {
-            get { return m_Made != null ? m_Made as JSONClass : Make(new JSONClass()); }
         }
 
         public override string ToString() { return "\"\""; }
