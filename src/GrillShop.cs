@@ -96,7 +96,7 @@ public class GrillShop : GameManager
 			}
 			
 			CustomerManager.GetPtr().CheckCollisionCustomer();
-			// Default means no plate took the item, so no drop sound plays.
+			// None means no plate took the item, so no drop sound plays.
 			StuffItems si = CheckCollisionBowl(m_BowlList);
 			if( si != StuffItems.None )
 			{

@@ -72,7 +72,7 @@ public class InGameItemShop
 	}
 
 	/// <summary>
-	/// Starts the sale once, only from the None state and only when the given stage has reached the
+	/// Starts the sale once, only from the NotReady state and only when the given stage has reached the
 	/// offer's stage. Returns true only on the call that starts it.
 	/// </summary>
 	public bool OnSale(int stage)

@@ -131,9 +131,7 @@ public class TestUI : MonoBehaviour {
 		}
 		GUI.EndScrollView();
 
-		// Shown once a command is chosen, also for the dummies without fields (the SHOP_* ones),
-		// which are sent with their hash only.
-		if(m_PacketFields != null)
+		if(m_PacketData.Count>0)
 		{
 			// packet data
 			_ScrollPacketBodySize = new Rect(0f,0f,400f,(_LabelHight+_LabelTop)*m_PacketData.Count);

@@ -169,7 +169,7 @@ public class WorldManager : MonoBehaviour {
             }
             else
             {
-                // NONE has no content, so an update notice is shown.
+                // None has no content, so an update notice is shown.
                 if (area_id != AreaItems.None)
                 {                    
                     AreaItems preArea_id = GameExtern.GetPtr().GetPreviousThemaID(area_id);
