@@ -104,19 +104,23 @@ public class Host
 		return t.parent == null ? "/" + t.name : PathOf(t.parent) + "/" + t.name;
 	}
 
-	public void Tap(string name)
+	public void Tap(string name) { Tap(Find(name)); }
+
+	public void Tap(GameObject go)
 	{
-		Vector3 point = PlayerLoop.ScreenOf(Find(name));
+		Vector3 point = PlayerLoop.ScreenOf(go);
 		PlayerLoop.SetMouse(point, true);
 		PlayerLoop.Frame();
 		PlayerLoop.SetMouse(point, false);
 		PlayerLoop.Frame();
 	}
 
-	public void Drag(string from, string to)
+	public void Drag(string from, string to) { Drag(Find(from), Find(to)); }
+
+	public void Drag(GameObject from, GameObject to)
 	{
-		Vector3 start = PlayerLoop.ScreenOf(Find(from));
-		Vector3 end = PlayerLoop.ScreenOf(Find(to));
+		Vector3 start = PlayerLoop.ScreenOf(from);
+		Vector3 end = PlayerLoop.ScreenOf(to);
 		PlayerLoop.SetMouse(start, true);
 		PlayerLoop.Frame();
 		for (int i = 1; i <= 5; i++)

@@ -6,7 +6,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 14: the machines of the coffee restaurant (A_0001), on the server and CDN stand-in. A
+// The machines of the coffee restaurant (A_0001), on the server and CDN stand-in. A
 // returning player who owns the restaurant logs in, the area's bundle is downloaded through
 // MyAssetBundle and the shop is built by CoffeeShop's own steps (hall, decor, machines, sauces,
 // tables, booster dishes); the player's input (Host.Tap / Host.Drag: press, move, release) then
@@ -105,7 +105,7 @@ public class CoffeeTests
 		return host.Find(id).GetComponent<Bowl>();
 	}
 
-	// A1-1 and the cups, ice and booster dishes, in stage 3 (iced americano G_1004: ice, espresso,
+	// The espresso machine and the cups, ice and booster dishes, in stage 3 (iced americano G_1004: ice, espresso,
 	// water in a tall glass): pressing the machine runs its slot from wait through start, play
 	// (stretched to the operation time) and end to an espresso, which is dragged into the glass.
 	[Fact]
@@ -148,7 +148,7 @@ public class CoffeeTests
 		}
 	}
 
-	// A1-2 in stage 2 (latte G_1003: espresso and steamed milk in a mug): the milk jug dragged over
+	// The milk steamer in stage 2 (latte G_1003: espresso and steamed milk in a mug): the milk jug dragged over
 	// the steamer arms it, released there it starts; the steam plays for the operation time and
 	// the milk, poured into the mug, sets the steamer waiting again. The jug stays on its spot.
 	[Fact]
@@ -193,7 +193,7 @@ public class CoffeeTests
 		}
 	}
 
-	// A1-3 in stage 4 (cookie G_1008): a cookie dragged from its button onto the oven closes it,
+	// The oven in stage 4 (cookie G_1008): a cookie dragged from its button onto the oven closes it,
 	// bakes for the operation time and waits baked; pressed, the oven opens on a baked cookie that
 	// is the goods itself. A cookie left past the burn time opens burnt and goes in the bin. With
 	// the booster IT_0007 the oven opens by itself and nothing burns.
@@ -247,7 +247,7 @@ public class CoffeeTests
 		}
 	}
 
-	// A1-4: no stage of A_0001 opens the mixer, so it is built as CoffeeShop.CreateMixer builds it
+	// No stage of A_0001 opens the mixer, so it is built as CoffeeShop.CreateMixer builds it
 	// (with its tables) at the level the server keeps. Pressed, it starts, plays its x5 clip over
 	// and over until the operation time is up, ends, and puts a mixed drink on its table.
 	[Fact]

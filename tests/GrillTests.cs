@@ -4,7 +4,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 4 / issue 16 A3-1: a machine advancing through its Spine states to a finished product.
+// A machine advancing through its Spine states to a finished product.
 // The grill of the first restaurant (A_0003) on the server and CDN stand-in: the area's bundle is
 // downloaded through MyAssetBundle, the grill is built as GrillShop builds it, raw meat is dragged
 // onto a slot (the engine's triggers pick the slot) and dropped as GrillShop drops it; the steak
@@ -167,7 +167,7 @@ public class GrillTests
 		return GameObject.Find(id + "(Clone)").GetComponent<Customer>();
 	}
 
-	// A3-2: stage 3 opens the auto wine (one at slot level 1). It pours by itself; the glass (a Bowl
+	// Stage 3 opens the auto wine (one at slot level 1). It pours by itself; the glass (a Bowl
 	// holding S_3012, G_3038) served to stage 3's second guest, who ordered G_3038, restarts it.
 	[Fact]
 	public void AutoWinePoursAGlassByItselfAndServingItRestartsIt()
@@ -204,7 +204,7 @@ public class GrillTests
 		}
 	}
 
-	// A3-3: stage 5 opens the fried onion (one onion table at slot level 1). A press fries it for half
+	// Stage 5 opens the fried onion (one onion table at slot level 1). A press fries it for half
 	// the operation time, then the second half; the onion (a Bowl holding S_3014, G_3039) lands on
 	// the onion table and is served to the guest who ordered it.
 	[Fact]

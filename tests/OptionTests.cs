@@ -3,8 +3,8 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 11: the options popup opened from the town HUD and what it leads to (W18-W21), the back
-// key, the message boxes, the quit prompt and the app sent to the background (G1-G4), on the
+// The options popup opened from the town HUD and what it leads to, the back
+// key, the message boxes, the quit prompt and the app sent to the background, on the
 // server stand-in with a new player.
 [Collection("engine")]
 public class OptionTests
@@ -52,7 +52,7 @@ public class OptionTests
 		Assert.True(done());
 	}
 
-	// W18: the music and sound switches are saved in config.dat and obeyed by Sound (a kind
+	// The music and sound switches are saved in config.dat and obeyed by Sound (a kind
 	// switched off plays nothing; the town's music pauses and goes on).
 	[Fact]
 	public void MusicAndSoundSwitchesAreSavedAndObeyed()
@@ -82,7 +82,7 @@ public class OptionTests
 		}
 	}
 
-	// W18: from the title's Facebook log in to the town; the options log out (guest id shown),
+	// From the title's Facebook log in to the town; the options log out (guest id shown),
 	// then log in again through the confirm box and the FACEBOOK command; the bench follows on
 	// close.
 	[Fact]
@@ -126,7 +126,7 @@ public class OptionTests
 		}
 	}
 
-	// W19: the language list shows one cell per supported language; the current one is ignored,
+	// The language list shows one cell per supported language; the current one is ignored,
 	// No keeps the language, Yes saves the new one and goes back to Title, whose texts come from
 	// the English table (there is no Korean one).
 	[Fact]
@@ -157,7 +157,7 @@ public class OptionTests
 		}
 	}
 
-	// W20: the credits open over the options and close back to them.
+	// The credits open over the options and close back to them.
 	[Fact]
 	public void CreditsOpenFromTheOptions()
 	{
@@ -175,7 +175,7 @@ public class OptionTests
 		}
 	}
 
-	// W21: an empty code is refused by the popup, an unknown one by the server; a known one pays
+	// An empty code is refused by the popup, an unknown one by the server; a known one pays
 	// into the wallet once (REWARD_CODE) and is refused the second time.
 	[Fact]
 	public void CouponIsCheckedThenRedeemedOnce()
@@ -211,7 +211,7 @@ public class OptionTests
 		}
 	}
 
-	// G1: the back key closes the top popup, then the next; with none open (outside a round) it
+	// The back key closes the top popup, then the next; with none open (outside a round) it
 	// opens the quit prompt.
 	[Fact]
 	public void BackKeyClosesTopPopupThenAsksToQuit()
@@ -235,7 +235,7 @@ public class OptionTests
 		}
 	}
 
-	// G3: OK runs its callback and closes; No runs the No callback only; a close box's Close
+	// OK runs its callback and closes; No runs the No callback only; a close box's Close
 	// closes; the back key on a Yes/No box counts as No.
 	[Fact]
 	public void MessageBoxesRunTheirCallbacksAndClose()
@@ -266,7 +266,7 @@ public class OptionTests
 		NoErrors();
 	}
 
-	// G4: the quit prompt: No and Close close it, the store button opens its link, Yes quits.
+	// The quit prompt: No and Close close it, the store button opens its link, Yes quits.
 	[Fact]
 	public void QuitPromptClosesOpensTheStoreOrQuits()
 	{
@@ -292,7 +292,7 @@ public class OptionTests
 		}
 	}
 
-	// G2: back from the background after nine minutes the town goes on; after more than ten
+	// Back from the background after nine minutes the town goes on; after more than ten
 	// minutes (the clock the game reads, the server's, moved on) the Resume scene restarts at Title.
 	[Fact]
 	public void LongBackgroundRestartsThroughResume()
@@ -316,7 +316,7 @@ public class OptionTests
 		}
 	}
 
-	// G1 and G2 inside a round (the first restaurant's stage 1, started from its stage map): the
+	// The back key and the background inside a round (the first restaurant's stage 1, started from its stage map): the
 	// back key with no popup open pauses the round, and so does the app sent to the background.
 	[Fact]
 	public void BackKeyAndBackgroundPauseTheRound()

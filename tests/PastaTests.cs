@@ -6,7 +6,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 15: the pasta restaurant's machines (A_0002) in a round of the Game scene. A returning
+// The pasta restaurant's machines (A_0002) in a round of the Game scene. A returning
 // player who owns A_0002 logs in, the area's data and bundle are fetched as the stage map fetches
 // them, the Game scene starts (ThemeManager → PastaShop builds the shop from the bundle), and the
 // machines are driven with the player's pointer: presses and drags that PastaShop.Update reads.
@@ -35,30 +35,14 @@ public class PastaTests
 		return ThemeManager.GetPtr().m_PastaShop;
 	}
 
-	// The player's drag (as Host.Drag, between two objects' screen points).
+	// The player's drag between two objects.
 	static void Drag(GameObject from, GameObject to)
 	{
-		Vector3 start = PlayerLoop.ScreenOf(from), end = PlayerLoop.ScreenOf(to);
-		PlayerLoop.SetMouse(start, true);
-		PlayerLoop.Frame();
-		for (int i = 1; i <= 5; i++)
-		{
-			PlayerLoop.SetMouse(Vector3.Lerp(start, end, i / 5f), true);
-			PlayerLoop.Frame();
-		}
-		PlayerLoop.Frame();
-		PlayerLoop.SetMouse(end, false);
-		PlayerLoop.Frame();
+		new Host().Drag(from, to);
 		PlayerLoop.RunFor(0.2f);	// the piece goes back (iTween 0.1 s) or is gone
 	}
 
-	static void Tap(GameObject go)
-	{
-		PlayerLoop.SetMouse(PlayerLoop.ScreenOf(go), true);
-		PlayerLoop.Frame();
-		PlayerLoop.SetMouse(PlayerLoop.ScreenOf(go), false);
-		PlayerLoop.Frame();
-	}
+	static void Tap(GameObject go) { new Host().Tap(go); }
 
 	static void RunUntil(Func<bool> done, float seconds)
 	{
@@ -99,7 +83,7 @@ public class PastaTests
 		Drag(GameObject.Find("UI_S_2002"), Pan(pan));
 	}
 
-	// A2-1: each slot boils by itself (heat until the operation time, then done at x2), the noodles
+	// Each slot boils by itself (heat until the operation time, then done at x2), the noodles
 	// appear in the slot; a press on the machine takes the nearest; dropped on a bowl they go back,
 	// dropped on a pan they are used and the slot boils again.
 	[Fact]
@@ -150,7 +134,7 @@ public class PastaTests
 		}
 	}
 
-	// A2-2 and the layered bowl: noodles and olive oil in a pan cook for the operation time, the
+	// The pans and the layered bowl: noodles and olive oil in a pan cook for the operation time, the
 	// pan is dragged onto a bowl (aglio olio in Layer_0; a fresh pan takes its place), basil on top
 	// (Layer_1), and the two guests of stage 1 are served what they ordered. A pan left done burns.
 	[Fact]
@@ -247,7 +231,7 @@ public class PastaTests
 		}
 	}
 
-	// A2-3: the pizza oven, opened on stage 1 in a copy of the data (no stage of cdn/data opens
+	// The pizza oven, opened on stage 1 in a copy of the data (no stage of cdn/data opens
 	// it): a press cooks for the operation time (8 s) and puts a pizza on the pizza table.
 	[Fact]
 	public void PizzaOvenBakesAPizzaOntoThePizzaTable()
@@ -278,7 +262,7 @@ public class PastaTests
 		}
 	}
 
-	// A2-4 and A2-5 on stage 3: the red bottle dropped on the wine station is hidden while it pours,
+	// The wine and the bottles on stage 3: the red bottle dropped on the wine station is hidden while it pours,
 	// then comes back, and a glass of red wine stands on the station; served to the first guest
 	// (C_0008 orders G_2029) the station waits again. Tomato opened on stage 2: the stove shows 2on.
 	[Fact]

@@ -5,7 +5,7 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Issue 13: the round common to the four restaurants (jobs.md "Game — round flow", P1-P14), played
+// The round common to the four restaurants, played
 // in the first restaurant (A_0003, stage 1: guests C_0001 for a rare steak G_3001 and C_1001 for a
 // medium one G_3004, 90 s) on the server and CDN stand-in, with the player's commands.
 [Collection("engine")]
@@ -61,7 +61,7 @@ public class RoundTests
 		return host.Find("B_3001").GetComponent<Bowl>();
 	}
 
-	// P1, P2: the ready banner shows the first star goal and hands over to the HUD; the guests of
+	// The ready banner shows the first star goal and hands over to the HUD; the guests of
 	// the stage's orders come in one by one, order, and their patience drains.
 	[Fact]
 	public void TheRoundOpensWithItsGoalThenGuestsComeInAndOrder()
@@ -94,7 +94,7 @@ public class RoundTests
 		}
 	}
 
-	// P3-P6, P8: raw meat dragged onto the grill, a plate put out, the rare steak dropped on it (the
+	// Raw meat dragged onto the grill, a plate put out, the rare steak dropped on it (the
 	// recipe makes G_3001), the plate served to the guest who ordered it; the guest pays price and
 	// tip in coins on its chair, and a tap collects them into the HUD.
 	[Fact]
@@ -130,7 +130,7 @@ public class RoundTests
 		}
 	}
 
-	// P6 (wrong dish), P9: a rare steak offered to the guest who wants it medium is refused with a
+	// A wrong dish: a rare steak offered to the guest who wants it medium is refused with a
 	// complaint and the plate stays; thrown into the trash, it frees its table.
 	[Fact]
 	public void AWrongDishIsRefusedThenThrownAway()
@@ -157,7 +157,7 @@ public class RoundTests
 		}
 	}
 
-	// P10: the pause button stops the clock and the guests' patience and hides the orders; the
+	// The pause button stops the clock and the guests' patience and hides the orders; the
 	// music switch flips the saved setting; Resume (or the back key) goes on.
 	[Fact]
 	public void PauseStopsTheRoundUntilResumed()
@@ -215,7 +215,7 @@ public class RoundTests
 		return cdn;
 	}
 
-	// P11, P12, P13, P14: one guest served, the other still waiting when the clock runs out: the
+	// One guest served, the other still waiting when the clock runs out: the
 	// hall darkens late in the round, the warning shows at 10 s, time over sends every guest away,
 	// the coins are sent with STAGE_CLEAR, and the result counts up to the score the server
 	// recorded, with its star, then OK goes back to the stage map.
@@ -264,7 +264,7 @@ public class RoundTests
 		}
 	}
 
-	// P2 (unserved), P12: both guests leave angry when their patience runs out; the last one ends
+	// Unserved: both guests leave angry when their patience runs out; the last one ends
 	// the round, the clock left is paid as time bonus, and the result shows a failed round.
 	[Fact]
 	public void WhenTheLastGuestLeavesTheClockLeftIsPaidAsTimeBonus()

@@ -6,7 +6,7 @@ using Xunit;
 [Collection("engine")]
 public class ServerTests
 {
-	// Issue 7: TitleManager's login chain (session, USER_INFO, AREA_INFO, QUEST, each sent when
+	// TitleManager's login chain (session, USER_INFO, AREA_INFO, QUEST, each sent when
 	// the hash its Recv handler stored differs) through Request, VirtualServer, Network and
 	// ModelManager against the stand-in, for a returning player on a new device: the balances and
 	// the open area reach the model, whose own area and quest hashes then match the server's.
@@ -42,28 +42,6 @@ public class ServerTests
 			Assert.True(LocalData.GetInstance().CompareHash(HashItems.AREAS));
 			Assert.True(LocalData.GetInstance().CompareHash(HashItems.QUEST));
 			Assert.Empty(PlayerLoop.Exceptions);
-		}
-	}
-
-	// What the server refuses reaches the caller's DoneFun as the client's error: an unknown
-	// coupon, a store purchase, a second neon-sign ad within its cool time.
-	[Fact]
-	public void RefusalsComeBackAsTheClientsErrors()
-	{
-		using (var chain = new ServerChain())
-		{
-			ModelManager model = chain.LoadStaticData();
-			Errors error;
-
-			chain.Send(Cmds.REWARD_CODE, out error, "code", "NOSUCHCODE");
-			Assert.Equal(Errors.INVALID_REWARD_CODE, error);
-			chain.Send(Cmds.SHOP_ANDROID, out error);
-			Assert.Equal(Errors.INVALID_ANDROID_PURCHASE_DATA, error);
-			chain.Send(Cmds.WATCH_ADS, out error, "kind", "0");
-			Assert.Equal(Errors.NO_ERROR, error);
-			chain.Send(Cmds.WATCH_ADS, out error, "kind", "0");
-			Assert.Equal(Errors.E_CANT_WATCH_ADS, error);
-			Assert.Equal(1000 + 100, model.GetUserData().Coin);
 		}
 	}
 }

@@ -4,7 +4,7 @@ using GameServerStandIn;
 using UnityEngine;
 using Xunit;
 
-// Issue 13, P7: special guests, whose feature comes from the guest table's hurdle and whose
+// Special guests, whose feature comes from the guest table's hurdle and whose
 // feature value comes from the stage order's hrudle. The grill's stage 5 (A_0003) brings C_1003
 // (PLAYTIME_BUFF 10 s) first, for fried onions G_3039 from the fryer M_3003, then C_0001, then
 // C_1002 (HIDE_ORDER, hidden 4 s), then C_0003 (TIP_2X, 2: the tip paid twice); values in

@@ -4,11 +4,11 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 12, the stage map of a restaurant (CircleStage scene), and W3 that leads into it: a player
+// The stage map of a restaurant (CircleStage scene), and the town's tap that leads into it: a player
 // logs in, enters the town, taps the grill restaurant (A_0003) and is taken through the bundle
 // download and the fade to the stage map; the side menus, the carousel and the popups are then
 // driven with the player's own commands (Host.Tap / Click / mouse frames), on the server and CDN
-// stand-in. C13 (the stage-map tutorials) is in TutorialTests; here the tutorials are skipped.
+// stand-in. The stage-map tutorials are in TutorialTests; here the tutorials are skipped.
 [Collection("engine")]
 public class StageTests
 {
@@ -56,7 +56,7 @@ public class StageTests
 	static string Text(Host host, string name) { return host.Find(name).GetComponent<UILabel>().text; }
 	static int Coin() { return ModelManager.GetInstance().GetUserData().Coin; }
 
-	// W3 + C1: the tap bounces the shop, the loading bar shows while the area's bundle downloads,
+	// The tap bounces the shop, the loading bar shows while the area's bundle downloads,
 	// then the fade leads to the stage map: five stages (the try stage marked), the next stages'
 	// unlock hints from the bundle, the side menus and the wallet.
 	[Fact]
@@ -83,7 +83,7 @@ public class StageTests
 		}
 	}
 
-	// C12: ExitBtn goes back to the town.
+	// ExitBtn goes back to the town.
 	[Fact]
 	public void ExitGoesBackToTheTown()
 	{
@@ -98,7 +98,7 @@ public class StageTests
 		}
 	}
 
-	// C2: a drag turns the carousel 2 degrees a frame, the release flings it on, and it stays within
+	// A drag turns the carousel 2 degrees a frame, the release flings it on, and it stays within
 	// [0, stages x 30] degrees. The turn is read from the bottom slot's place on the ellipse.
 	[Fact]
 	public void DraggingSpinsTheCarouselWithinItsLimits()
@@ -148,7 +148,7 @@ public class StageTests
 		PlayerLoop.Frame();
 	}
 
-	// C3: a stage past the try stage does not open; the try stage opens its start popup.
+	// A stage past the try stage does not open; the try stage opens its start popup.
 	[Fact]
 	public void OnlyStagesUpToTheTryStageOpen()
 	{
@@ -168,7 +168,7 @@ public class StageTests
 		}
 	}
 
-	// C4: a booster bought in the start popup goes to the server with INGAME_ITEM, whose answer
+	// A booster bought in the start popup goes to the server with INGAME_ITEM, whose answer
 	// starts the round with it.
 	[Fact]
 	public void StartingWithABoosterBuysItAndEntersTheRound()
@@ -193,7 +193,7 @@ public class StageTests
 		}
 	}
 
-	// C4's refusals and plain start: a booster the wallet cannot pay is refused with a message and
+	// The start popup's refusals and plain start: a booster the wallet cannot pay is refused with a message and
 	// stays off; StartBtn without boosters starts the round at once, nothing bought.
 	[Fact]
 	public void ABoosterBeyondTheWalletIsRefusedAndTheRoundStartsWithout()
@@ -216,7 +216,7 @@ public class StageTests
 		}
 	}
 
-	// C5: an upgrade is paid by ITEM_UPGRADE and the cell shows its next level once the effect
+	// An upgrade is paid by ITEM_UPGRADE and the cell shows its next level once the effect
 	// has played; the interior tab builds its own cells.
 	[Fact]
 	public void UpgradingAnItemRaisesItsLevel()
@@ -244,7 +244,7 @@ public class StageTests
 		}
 	}
 
-	// C5's limits: at the top level the cell gets the Max button and the server refuses another
+	// The upgrade's limits: at the top level the cell gets the Max button and the server refuses another
 	// level; an upgrade the wallet cannot pay is refused before any request.
 	[Fact]
 	public void UpgradesStopAtTheTopLevelAndAtAnEmptyWallet()
@@ -278,7 +278,7 @@ public class StageTests
 		}
 	}
 
-	// C6: the recipe book lists the area's recipes with their bundle pictures; one of a later
+	// The recipe book lists the area's recipes with their bundle pictures; one of a later
 	// stage is faded.
 	[Fact]
 	public void TheRecipeBookShowsTheAreasRecipes()
@@ -301,7 +301,7 @@ public class StageTests
 		}
 	}
 
-	// C7: the visitors popup lists the guests the area's stages bring, in stage order; those of
+	// The visitors popup lists the guests the area's stages bring, in stage order; those of
 	// stages still to come are locked and tell their stage.
 	[Fact]
 	public void TheVisitorsPopupListsTheRestaurantsGuests()
@@ -331,7 +331,7 @@ public class StageTests
 		}
 	}
 
-	// C8: InfoBtn shows the restaurant's stars out of all and the grades' rewards.
+	// InfoBtn shows the restaurant's stars out of all and the grades' rewards.
 	[Fact]
 	public void TheInfoButtonShowsTheRestaurantsStars()
 	{
@@ -350,7 +350,7 @@ public class StageTests
 		}
 	}
 
-	// C9: back from a round that raised the restaurant's grade, the stage map opens the level-up
+	// Back from a round that raised the restaurant's grade, the stage map opens the level-up
 	// popup by itself, its star playing the grade's start then wait clips.
 	[Fact]
 	public void ARaisedGradeOpensTheLevelUpByItself()
@@ -372,7 +372,7 @@ public class StageTests
 		}
 	}
 
-	// C11: a booster on sale in the special store (folded in StageMenuRight) is bought for its
+	// A booster on sale in the special store (folded in StageMenuRight) is bought for its
 	// sale price in gems with SHOP_ITEM; its button then shows it sold out ("free").
 	[Fact]
 	public void TheSpecialStoreSellsABoosterOnSale()
@@ -402,7 +402,7 @@ public class StageTests
 		}
 	}
 
-	// C11's refusal: a price beyond the player's gems opens the not-enough-gems box, no purchase.
+	// The special store's refusal: a price beyond the player's gems opens the not-enough-gems box, no purchase.
 	[Fact]
 	public void TheSpecialStoreRefusesWithoutEnoughGems()
 	{
@@ -424,7 +424,7 @@ public class StageTests
 		}
 	}
 
-	// C10: back from a round on a shareable stage with Facebook logged in, the share popup opens by
+	// Back from a round on a shareable stage with Facebook logged in, the share popup opens by
 	// itself; OkBtn shares, reports FACEBOOK_SOCIAL (coins rewarded) and remembers the share.
 	[Fact]
 	public void AShareableStageOffersAFacebookShareAfterTheRound()

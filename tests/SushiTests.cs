@@ -5,7 +5,7 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 17: the sushi restaurant's machines (A_0004) in a sushi round. A returning player who owns
+// The sushi restaurant's machines (A_0004) in a sushi round. A returning player who owns
 // the restaurant logs in on the server and CDN stand-in, the area's bundle is downloaded through
 // MyAssetBundle, and the Game scene is loaded: ThemeManager builds SushiShop, which builds the
 // machines of the stage. Each machine is then driven with the pointer as the player drives it.

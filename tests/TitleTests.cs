@@ -9,24 +9,20 @@ using Xunit;
 // port (with its own notice.txt when given), and the Title scene loaded by the player's Host.
 sealed class TitleRun : IDisposable
 {
+	readonly ServerChain m_Chain;
 	public readonly GameServer Server;
 	public readonly Host Host = new Host();
 
 	public TitleRun(string notice = null)
 	{
-		TestHost.NewPlayerData();
 		string cdn = null;
 		if (notice != null)
 		{
-			cdn = Path.Combine(Path.GetTempPath(), "game-tests-cdn-" + Guid.NewGuid().ToString("N"));
-			string from = Path.Combine(PlayerLoop.ResourcesRoot, "..", "cdn", "data");
-			Directory.CreateDirectory(Path.Combine(cdn, "data"));
-			foreach (string file in Directory.GetFiles(from))
-				File.Copy(file, Path.Combine(cdn, "data", Path.GetFileName(file)));
+			cdn = ServerChain.CopyCdn();
 			File.WriteAllText(Path.Combine(cdn, "notice.txt"), notice);
 		}
-		Server = GameServer.Start(0, cdn, null);
-		Environment.SetEnvironmentVariable("GAME_SERVER", "127.0.0.1:" + Server.Port);
+		m_Chain = new ServerChain(cdn);
+		Server = m_Chain.Server;
 		Host.Start("Title");
 	}
 
@@ -63,16 +59,14 @@ sealed class TitleRun : IDisposable
 	public void Dispose()
 	{
 		FB.LogOut();
-		Server.Stop();
-		Environment.SetEnvironmentVariable("GAME_SERVER", null);
-		PlayerLoop.Reset();
+		m_Chain.Dispose();
 	}
 }
 
 [Collection("engine")]
 public class TitleTests
 {
-	// T1: Config, messages and font, Facebook init, the tables downloaded with "n/N" on the
+	// Config, messages and font, Facebook init, the tables downloaded with "n/N" on the
 	// loading bar, then JsonParse and ModelManager up and the Facebook prompt shown.
 	[Fact]
 	public void BootDownloadsTheTablesThenAsksForFacebook()
@@ -90,7 +84,7 @@ public class TitleTests
 		}
 	}
 
-	// T2: a notice file with a newer version asks to update; Yes opens the store and the title
+	// A notice file with a newer version asks to update; Yes opens the store and the title
 	// goes no further.
 	[Fact]
 	public void NewerVersionAsksToUpdate()
@@ -108,7 +102,7 @@ public class TitleTests
 		}
 	}
 
-	// T2: a dated image notice; the image opens the link, Close goes on to the login; on the next
+	// A dated image notice; the image opens the link, Close goes on to the login; on the next
 	// start "not today" ticks its box and closes, and the start after that shows no notice.
 	[Fact]
 	public void DatedNoticeClosesAndCanBeHiddenForToday()
@@ -138,7 +132,7 @@ public class TitleTests
 		}
 	}
 
-	// T3: No on the Facebook prompt plays as a guest: the server knows the player by its guid and
+	// No on the Facebook prompt plays as a guest: the server knows the player by its guid and
 	// the touch screen shows its text.
 	[Fact]
 	public void GuestReachesTheTouchScreen()
@@ -152,7 +146,7 @@ public class TitleTests
 		}
 	}
 
-	// T3: Yes logs in through Facebook: the account is merged with the Facebook id and the
+	// Yes logs in through Facebook: the account is merged with the Facebook id and the
 	// friends of Data/Friend are listed.
 	[Fact]
 	public void FacebookLoginMergesAndListsFriends()
@@ -170,7 +164,7 @@ public class TitleTests
 		}
 	}
 
-	// T4: a tap on the touch screen takes a new player to the intro, and on the next start (config.dat
+	// A tap on the touch screen takes a new player to the intro, and on the next start (config.dat
 	// kept) the same player to the town.
 	[Fact]
 	public void TapGoesToIntroThenToTownOnTheNextStart()
@@ -189,7 +183,7 @@ public class TitleTests
 		}
 	}
 
-	// I1: the comic: the first caption is typed out, each tap shows the next cut, the last cut of
+	// The comic: the first caption is typed out, each tap shows the next cut, the last cut of
 	// the fourth toon ends in the town.
 	[Fact]
 	public void IntroComicEndsInTheTown()
@@ -215,7 +209,7 @@ public class TitleTests
 		}
 	}
 
-	// I2: the skip button leaves the comic for the town.
+	// The skip button leaves the comic for the town.
 	[Fact]
 	public void SkipLeavesTheIntro()
 	{
@@ -229,7 +223,7 @@ public class TitleTests
 		}
 	}
 
-	// R1: the Resume scene sends the player back through the title's chain.
+	// The Resume scene sends the player back through the title's chain.
 	[Fact]
 	public void ResumeGoesBackThroughTitle()
 	{
@@ -242,7 +236,7 @@ public class TitleTests
 		}
 	}
 
-	// G5: the indicator shows while a request is out; with the server gone the request fails
+	// The indicator shows while a request is out; with the server gone the request fails
 	// twice and its message box says so.
 	[Fact]
 	public void StoppedServerShowsIndicatorThenError()

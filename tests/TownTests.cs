@@ -4,7 +4,8 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 10, the town's jobs W4-W16 (W1-W3 are in WorldTests and others), on the server stand-in.
+// The town's restaurants, mail, quests, dog, lottery, litter, ads, friends and decorations, on the
+// server stand-in (entering and scrolling the town are in WorldTests).
 [Collection("engine")]
 public class TownTests
 {
@@ -49,7 +50,7 @@ public class TownTests
 		return go.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(0).Animation.Name;
 	}
 
-	// W4: after the grill's stage map was seen (STAGE_INFO: its last stage has a star), only the
+	// After the grill's stage map was seen (STAGE_INFO: its last stage has a star), only the
 	// 3,000-coin option is offered; it opens the sushi bar, whose building plays its opening, and
 	// closing the popup enters the new restaurant.
 	[Fact]
@@ -78,7 +79,7 @@ public class TownTests
 		}
 	}
 
-	// W4's refusals: a new player's grill has no stars, so the 500-coin option is refused by the
+	// The purchase's refusals: a new player's grill has no stars, so the 500-coin option is refused by the
 	// server (stars) and the popup closes with nothing paid.
 	[Fact]
 	public void TheServerRefusesARestaurantWithoutTheStars()
@@ -98,7 +99,7 @@ public class TownTests
 		}
 	}
 
-	// W5: a restaurant whose collect time has passed pays its grade's income (8 stars: grade 2,
+	// A restaurant whose collect time has passed pays its grade's income (8 stars: grade 2,
 	// 200 coins) with the coin effects, and the next collect is a day away.
 	[Fact]
 	public void CollectingARestaurantsIncome()
@@ -118,7 +119,7 @@ public class TownTests
 		}
 	}
 
-	// W6: a player back the next day gets the calendar's third day (one ticket), stamped, and the
+	// A player back the next day gets the calendar's third day (one ticket), stamped, and the
 	// ticket reaches the wallet; closing it leaves the town free.
 	[Fact]
 	public void TheNextDaysLoginReward()
@@ -140,7 +141,7 @@ public class TownTests
 		}
 	}
 
-	// W7: the mail carrier's finished quest: tapping him shows the card with the stamp, OK collects
+	// The mail carrier's finished quest: tapping him shows the card with the stamp, OK collects
 	// the ticket, which flies to the wallet, and he leaves the town.
 	[Fact]
 	public void CollectingAQuestReward()
@@ -166,7 +167,7 @@ public class TownTests
 		}
 	}
 
-	// W8: a server post with a reward code: the event tab lists it, its detail shows the gem
+	// A server post with a reward code: the event tab lists it, its detail shows the gem
 	// reward, and accepting opens the coupon popup with the code, which pays the gems.
 	[Fact]
 	public void ReadingMailAndTakingItsReward()
@@ -193,7 +194,7 @@ public class TownTests
 		}
 	}
 
-	// W9: feeding the dog takes 1,000 coins and the dog digs; whatever it finds is what the server
+	// Feeding the dog takes 1,000 coins and the dog digs; whatever it finds is what the server
 	// added; too few coins afterwards only warns.
 	[Fact]
 	public void FeedingTheDog()
@@ -218,7 +219,7 @@ public class TownTests
 		}
 	}
 
-	// W10: four numbers picked on the slip, a coin spin (500) draws four balls and the prize table
+	// Four numbers picked on the slip, a coin spin (500) draws four balls and the prize table
 	// shows the match count the server sent; exit brings the town back.
 	[Fact]
 	public void PlayingTheLuckBall()
@@ -252,7 +253,7 @@ public class TownTests
 		}
 	}
 
-	// W13: litter from can.dat; the cleaning that reaches the count pays coins (STREET_CLEANING),
+	// Litter from can.dat; the cleaning that reaches the count pays coins (STREET_CLEANING),
 	// the can goes and the file no longer holds it.
 	[Fact]
 	public void CleaningUpLitter()
@@ -275,7 +276,7 @@ public class TownTests
 		}
 	}
 
-	// W14: a free ticket in the town plays the ad and pays one ticket with the reward effect.
+	// A free ticket in the town plays the ad and pays one ticket with the reward effect.
 	[Fact]
 	public void TheFreeTicketsAd()
 	{
@@ -293,7 +294,7 @@ public class TownTests
 		}
 	}
 
-	// W15: the neon sign asks, plays the ad, pays coins and goes off with the cooldown running.
+	// The neon sign asks, plays the ad, pays coins and goes off with the cooldown running.
 	[Fact]
 	public void TheNeonSignsAd()
 	{
@@ -311,7 +312,7 @@ public class TownTests
 		}
 	}
 
-	// W11/W12: logged out, the bench asks to log in and links the account; logged in, it opens the
+	// Logged out, the bench asks to log in and links the account; logged in, it opens the
 	// gift popup with the friends, "select all" and OK pay the sender's coins; InviteBtn opens the
 	// invite popup (empty here: the Facebook stand-in has no invitable friends).
 	[Fact]
@@ -350,7 +351,7 @@ public class TownTests
 		}
 	}
 
-	// W11: a ticket a friend sent waits on the bench; the receive popup lists its sender, and
+	// A ticket a friend sent waits on the bench; the receive popup lists its sender, and
 	// accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request from Facebook.
 	[Fact]
 	public void ReceivingAFriendsGiftTicket()
@@ -386,7 +387,7 @@ public class TownTests
 		}
 	}
 
-	// W16: the traffic light and a sign play their touch clip and go back to waiting.
+	// The traffic light and a sign play their touch clip and go back to waiting.
 	[Fact]
 	public void DecorativeTaps()
 	{

@@ -4,9 +4,8 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issues 10, 12, 13: the tutorials of a new player (language table sections tuto and ui_tuto):
-// W17 in the town, C13 on the grill's stage map and in its upgrade popup, P15 in the first round
-// and P16 the grill's picture hint, driven with the player's own commands on the server stand-in.
+// The tutorials of a new player (language table sections tuto and ui_tuto): in the town, on the
+// grill's stage map and in its upgrade popup, in the first round and the grill's picture hint, driven with the player's own commands on the server stand-in.
 [Collection("engine")]
 public class TutorialTests
 {
@@ -45,7 +44,7 @@ public class TutorialTests
 		host.Tap("Balloon");
 	}
 
-	// W17 with C13's first map tutorial: after the daily calendar Norma talks, the camera pans the
+	// The town's tutorial with the first map tutorial: after the daily calendar Norma talks, the camera pans the
 	// town and back, the hand points at the first restaurant, whose tap goes straight to its stage
 	// map; there "Stage_0" points at stage 1, whose tap opens the start popup and ends it.
 	[Fact]
@@ -83,7 +82,7 @@ public class TutorialTests
 		}
 	}
 
-	// C13's upgrade tutorial: with stage 1 starred and the counter at slot level 1, the map's
+	// The upgrade tutorial: with stage 1 starred and the counter at slot level 1, the map's
 	// "Stage_1" points at the upgrade button; the popup's "Upgrade_T_3001" points at the counter's
 	// button, whose press upgrades it for free (ITEM_UPGRADE_FREE); the popup closes only after.
 	[Fact]
@@ -115,7 +114,7 @@ public class TutorialTests
 		}
 	}
 
-	// P15: in a new player's first round only the first guest comes and waits; the steps take raw
+	// In a new player's first round only the first guest comes and waits; the steps take raw
 	// meat to grill slot 1 (held at rare), a plate, the steak onto it and the plate to the guest.
 	[Fact]
 	public void TheFirstRoundsTutorialServesTheFirstGuest()
@@ -146,7 +145,7 @@ public class TutorialTests
 		}
 	}
 
-	// P16: after the grill's goods tutorial of stage 2 ends, Norma shows picture hint 2; the clock
+	// After the grill's goods tutorial of stage 2 ends, Norma shows picture hint 2; the clock
 	// waits until its button closes it.
 	[Fact]
 	public void ThePictureHintFollowsTheGrillsTutorialUntilClosed()

@@ -2,8 +2,8 @@ using SimpleJSON;
 using UnityEngine;
 using Xunit;
 
-// Issue 10, the town (World scene): W1 entering, W2 scrolling, and the options popup opened from
-// the town HUD (W18's start), on the server stand-in with a new player.
+// The town (World scene): entering, scrolling, and the options popup opened from
+// the town HUD (the start), on the server stand-in with a new player.
 [Collection("engine")]
 public class WorldTests
 {
@@ -20,7 +20,7 @@ public class WorldTests
 		return GameObject.Find(name).GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name;
 	}
 
-	// W1: the town is built, the free first restaurant (A_0003) is bought and opens, the others
+	// The town is built, the free first restaurant (A_0003) is bought and opens, the others
 	// stay locked, the HUD shows the wallet, and the daily calendar pays day 1 (200 coins) into it.
 	[Fact]
 	public void EnteringTheTownBuysTheFirstRestaurantAndShowsTheDailyReward()
@@ -52,7 +52,7 @@ public class WorldTests
 		}
 	}
 
-	// W2: the camera follows a drag (screen pixels, opposite way), flings on after the release,
+	// The camera follows a drag (screen pixels, opposite way), flings on after the release,
 	// and never leaves [0, 1920]; the sky texture scrolls with it.
 	[Fact]
 	public void DraggingScrollsTheTownWithinItsLimits()
@@ -100,7 +100,7 @@ public class WorldTests
 		PlayerLoop.Frame();
 	}
 
-	// W18's start: the HUD's OptionBtn opens the options popup (with the player's id), and its
+	// The HUD's OptionBtn opens the options popup (with the player's id), and its
 	// CloseBtn closes it once the open tween has ended.
 	[Fact]
 	public void TheOptionButtonOpensAndClosesTheOptions()
