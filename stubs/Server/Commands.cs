@@ -1,6 +1,6 @@
 // Stand-in of the game's server and CDN for running the game on this machine; not the real server.
 // This file: the 33 commands of Cmds, each answered from the request, the static tables in cdn/data
-// and the player's state (protocol.md §2). Error numbers are those of the client's Errors enum.
+// and the player's state. Error numbers are those of the client's Errors enum.
 using System;
 using System.Collections.Generic;
 using System.Globalization;

@@ -1,5 +1,5 @@
 // Stand-in for UnityEngine (engine of the game): reader of view files, the plain-text prefabs of
-// this project (DESIGN.md "Views"), written for this project.
+// this project, written for this project.
 //
 // Syntax, one object per line:
 //     Name: Component, Component(member=value, member=value)
