@@ -128,7 +128,7 @@ public class OptionTests
 
 	// W19: the language list shows one cell per supported language; the current one is ignored,
 	// No keeps the language, Yes saves the new one and goes back to Title, whose texts come from
-	// the English table (there is no Korean one).
+	// the Korean table.
 	[Fact]
 	public void ChangingTheLanguageRestartsAtTitle()
 	{
@@ -152,7 +152,7 @@ public class OptionTests
 			host.Click("YesBtn");
 			Until(() => Application.loadedLevelName == "Title" && Has("NoBtn"));
 			Assert.Equal(SystemLanguage.Korean, Config.GetPtr().LANGUAGE);
-			Assert.Equal("Log in with Facebook?", Text(host, "MsgLabel"));
+			Assert.Equal("페이스북으로 로그인할까요?", Text(host, "MsgLabel"));
 			NoErrors();
 		}
 	}
