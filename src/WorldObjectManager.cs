@@ -106,6 +106,7 @@ public class WorldObjectManager : MonoBehaviour {
 		CreateNeonSign();
 		CreateSign();
 		CreateTrafficLight();
+		CreateTv();
 		CreateFacebookBench();
 		CreatePost();
 		CreateLuckBall();
@@ -406,6 +407,14 @@ public class WorldObjectManager : MonoBehaviour {
 		GameObject prefab = Instantiate( Resources.Load("Prefabs/WorldObject/TrafficLight")) as GameObject;
 		TrafficLight pTrafficLight = prefab.AddComponent<TrafficLight>();
 		pTrafficLight.InitTrafficLight ();
+	}
+
+	// Tv
+	void CreateTv()
+	{
+		GameObject prefab = Instantiate( Resources.Load("Prefabs/WorldObject/Tv")) as GameObject;
+		Tv pTv = prefab.AddComponent<Tv>();
+		pTv.InitTv ();
 	}
 
 	// Tutorial

@@ -386,7 +386,7 @@ public class TownTests
 		}
 	}
 
-	// W16: the traffic light and a sign play their touch clip and go back to waiting.
+	// The traffic light, a sign and the TV play their touch clip and go back to waiting.
 	[Fact]
 	public void DecorativeTaps()
 	{
@@ -395,10 +395,13 @@ public class TownTests
 			Host host = EnterTown(chain);
 			host.Tap("TrafficLight(Clone)");
 			host.Tap("Sign_3(Clone)");
+			host.Tap("Tv(Clone)");
 			Assert.Equal("traffic_touch", Clip(GameObject.Find("TrafficLight(Clone)")));
 			Assert.Equal("sign_3_touch", Clip(GameObject.Find("Sign_3(Clone)")));
+			Assert.Equal("tv_touch", Clip(GameObject.Find("Tv(Clone)")));
 			host.Wait(3f);
 			Assert.Equal("traffic_wait", Clip(GameObject.Find("TrafficLight(Clone)")));
+			Assert.Equal("tv_wait", Clip(GameObject.Find("Tv(Clone)")));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
