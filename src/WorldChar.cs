@@ -79,7 +79,8 @@ public class WorldChar : MonoBehaviour
         m_bClickChar = true;
 
         GuestQuestStruct questinfo = ModelManager.GetInstance().GetGuestQuestManager().GetQuestStruct(m_ID);
-        QuestPopupManager.Instance.InitQuestManager(questinfo);
+        if (questinfo != null)
+            QuestPopupManager.Instance.InitQuestManager(questinfo);
 
         Invoke("EnableClickChar", 1f);
     }

@@ -405,4 +405,20 @@ public class TownTests
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
+
+	// A strolling guest without a quest takes a tap with no popup, and the town goes on taking taps.
+	[Fact]
+	public void TappingAGuestWithoutAQuest()
+	{
+		using (var chain = new ServerChain(returning: Returning(1200)))
+		{
+			Host host = EnterTown(chain);
+			host.Tap("World_C_0001(Clone)");
+			host.Wait(1f);
+			Assert.False(PopupUIManager.Instance.IsShowPopup());
+			host.Tap("TrafficLight(Clone)");
+			Assert.Equal("traffic_touch", Clip(GameObject.Find("TrafficLight(Clone)")));
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
 }
