@@ -175,14 +175,13 @@ public class OptionTests
 		}
 	}
 
-	// W21: an empty code is refused by the popup, an unknown one by the server; a known one pays
-	// into the wallet once (REWARD_CODE) and is refused the second time.
+	// An empty code is refused by the popup, an unknown one by the server; one of the server's
+	// coupon table pays into the wallet once (REWARD_CODE) and is refused the second time.
 	[Fact]
 	public void CouponIsCheckedThenRedeemedOnce()
 	{
 		using (var chain = new ServerChain())
 		{
-			chain.Server.AddRewardCode("WELCOME1", 5, 300, 2);
 			Host host = OpenOptions(chain);
 			Func<string, string> redeem = code =>
 			{
@@ -203,10 +202,10 @@ public class OptionTests
 			Assert.Equal("This coupon code is not valid.", redeem("NOSUCHCODE"));
 			host.Click("CloseBtn");
 			host.Wait(0.5f);
-			Assert.Equal("Coupon applied! Gems 5, coins 300, tickets 2.", redeem("WELCOME1"));
+			Assert.Equal("Coupon applied! Gems 5, coins 300, tickets 2.", redeem("WELCOMEGIFT"));
 			Assert.False(Has("CouponPopup(Clone)"));
 			Assert.Equal("1500", Text(host, "UserMoneyUI(Clone)/CoinBack/Coin"));
-			Assert.Equal("This coupon has already been used.", redeem("WELCOME1"));
+			Assert.Equal("This coupon has already been used.", redeem("WELCOMEGIFT"));
 			NoErrors();
 		}
 	}

@@ -166,15 +166,18 @@ public class TownTests
 		}
 	}
 
-	// W8: a server post with a reward code: the event tab lists it, its detail shows the gem
-	// reward, and accepting opens the coupon popup with the code, which pays the gems.
+	// The post a new player receives from the server, with a reward code: the event tab lists it,
+	// its detail shows the rewards of the server's coupon table, and accepting opens the coupon
+	// popup with the code, which pays them.
 	[Fact]
 	public void ReadingMailAndTakingItsReward()
 	{
-		using (var chain = new ServerChain(returning: Returning(1200)))
+		using (var chain = new ServerChain())
 		{
-			chain.Server.AddPost("100001", "Welcome gift", "Thanks for playing", "GIFT-1", 5, 0, 0);
 			Host host = EnterTown(chain);
+			host.Wait(4f);
+			Assert.True(host.Click("CloseBtn"));	// the first day's login reward
+			host.Wait(1f);
 			Assert.Equal("post_left_wait_new", Clip(GameObject.Find("Post(Clone)")));
 			host.Tap("Post(Clone)");
 			host.Wait(1f);
@@ -185,10 +188,12 @@ public class TownTests
 			Assert.Equal("5", Text(host, "reward_cell_Gem/Count"));
 			Assert.True(host.Click("DecideBtn"));
 			host.Wait(0.5f);
-			Assert.Equal("GIFT-1", Text(host, "CouponNumber"));
+			Assert.Equal("WELCOMEGIFT", Text(host, "CouponNumber"));
 			Assert.True(host.Click("CouponPopup(Clone)/Container/OkBtn"));
 			host.Wait(1f);
 			Assert.Equal("15", Text(host, "UserMoneyUI(Clone)/GemBack/Gem"));
+			Assert.Equal("1500", Coins(host));
+			Assert.Equal("5", Text(host, "UserMoneyUI(Clone)/TicketBack/Ticket"));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}

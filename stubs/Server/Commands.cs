@@ -1,6 +1,7 @@
 // Stand-in of the game's server and CDN for running the game on this machine; not the real server.
-// This file: the 33 commands of Cmds, each answered from the request, the static tables in cdn/data
-// and the player's state (protocol.md §2). Error numbers are those of the client's Errors enum.
+// This file: the 33 commands of Cmds, each answered from the request, the static tables in cdn/data,
+// the server's own data (ServerData.json) and the player's state. Error numbers are those of the
+// client's Errors enum.
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -17,7 +18,7 @@ namespace GameServerStandIn
             NOT_ENOUGHT_TICKET = 3103, NOT_ENOUGHT_STARS = 3104, NOT_TRY_PRE_STAGE = 3200, STAGE_INDEX_ERROR = 3201,
             AREA_OPENED = 3300, AREA_NOT_OPENED = 3301, NOT_ACCEPT_QUEST = 3400, NOT_ENOUGHT_QUEST_COUNT = 3402,
             UNKNOWN_FRIEND = 3600, NOT_FOUND_PRODUCT = 3700, NOT_FOUND_PAYLOAD = 3701, INVALID_ANDROID_PURCHASE_DATA = 3702,
-            INVALID_IOS_PURCHASE_DATA = 3703, INVALID_REWARD_CODE = 3800, NOT_FOR_MY_CODE = 3801, USED_REWARD_CODE = 3802,
+            INVALID_IOS_PURCHASE_DATA = 3703, INVALID_REWARD_CODE = 3800, USED_REWARD_CODE = 3802,
             NOT_ENOUGHT_CLEARED_STAGE = 3900, BUYED_ITEM = 3901, POWERBALL_MISMATCH_COUNT = 4000,
             POWERBALL_NOT_ENOUGHT_TIME = 4001, POWERBALL_KIND_DENY = 4002, RESTAURANT_NOT_ENOUGHT_TIME = 4100, E_CANT_WATCH_ADS = 4101,
             QUEST_ACCEPT_FIRST = 4200, QUEST_TRIGGER_MISMATCH = 4202;
@@ -164,6 +165,19 @@ namespace GameServerStandIn
             {
                 p = new PlayerRecord { Id = (m_State.NextUserId++).ToString(CultureInfo.InvariantCulture), Guid = guid, Coin = StartCoin, Gem = StartGem, Ticket = StartTicket };
                 m_State.Players[p.Id] = p;
+                // A new player receives the server's posts (valid for 7 days), with the rewards of their codes.
+                var now = Time.Now;
+                foreach (var post in m_Data.Posts)
+                {
+                    RewardCodeRecord r;
+                    if (post.RewardCode == null || !m_Data.Codes.TryGetValue(post.RewardCode, out r)) r = new RewardCodeRecord();
+                    p.Posts.Add(new PostRecord
+                    {
+                        PostId = (m_State.NextPostId++).ToString(), Title = post.Title, Content = post.Content, Link = post.Link,
+                        CTime = Time.Text(now), ExpireDate = Time.Text(now.AddDays(7)), RewardCode = post.RewardCode,
+                        Gem = r.Gem, Coin = r.Coin, Ticket = r.Ticket
+                    });
+                }
             }
             string key = NewSession(p);
             return new JObject { { "session_key", key }, { "encrypt_key", m_Sessions[key].Key } };
@@ -480,8 +494,7 @@ namespace GameServerStandIn
         {
             string code = Text(req, "code");
             RewardCodeRecord r;
-            if (!m_State.Codes.TryGetValue(code, out r)) throw new ServerError(INVALID_REWARD_CODE);
-            if (r.ForUser != null && r.ForUser != p.Id) throw new ServerError(NOT_FOR_MY_CODE);
+            if (!m_Data.Codes.TryGetValue(code, out r)) throw new ServerError(INVALID_REWARD_CODE);
             if (p.UsedCodes.Contains(code)) throw new ServerError(USED_REWARD_CODE);
             p.UsedCodes.Add(code);
             p.Gem += r.Gem; p.Coin += r.Coin; p.Ticket += r.Ticket;

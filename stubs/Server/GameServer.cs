@@ -52,6 +52,7 @@ namespace GameServerStandIn
         HttpListener m_Listener;
         Thread m_Thread;
         ServerState m_State;
+        ServerData m_Data;
         string m_StateFile;
         Cdn m_Cdn;
 
@@ -66,6 +67,7 @@ namespace GameServerStandIn
             server.m_Cdn = new Cdn(Path.GetFullPath(cdnDir ?? FindCdn()));
             server.m_StateFile = stateFile == null ? null : Path.GetFullPath(stateFile);
             server.m_State = ServerState.Load(server.m_StateFile);
+            server.m_Data = ServerData.Load();
             if (port == 0)
             {
                 var probe = new TcpListener(IPAddress.Loopback, 0);
@@ -85,37 +87,6 @@ namespace GameServerStandIn
         public void Stop()
         {
             try { m_Listener.Stop(); m_Listener.Close(); } catch (Exception) { }
-        }
-
-        // A coupon code REWARD_CODE accepts (userId null: any player, once each).
-        public void AddRewardCode(string code, int gem, int coin, int ticket, string userId = null)
-        {
-            lock (m_Lock)
-            {
-                m_State.Codes[code] = new RewardCodeRecord { Gem = gem, Coin = coin, Ticket = ticket, ForUser = userId };
-                Save();
-            }
-        }
-
-        // A post POST_MAIL lists for that player (valid for 7 days); a reward code is registered for them.
-        public string AddPost(string userId, string title, string content, string rewardCode, int gem, int coin, int ticket, string link = null)
-        {
-            lock (m_Lock)
-            {
-                PlayerRecord p;
-                if (!m_State.Players.TryGetValue(userId, out p)) throw new ArgumentException("unknown user " + userId);
-                var now = Time.Now;
-                var post = new PostRecord
-                {
-                    PostId = (m_State.NextPostId++).ToString(), Title = title, Content = content, Link = link,
-                    CTime = Time.Text(now), ExpireDate = Time.Text(now.AddDays(7)), RewardCode = rewardCode,
-                    Gem = gem, Coin = coin, Ticket = ticket
-                };
-                p.Posts.Add(post);
-                if (rewardCode != null) m_State.Codes[rewardCode] = new RewardCodeRecord { Gem = gem, Coin = coin, Ticket = ticket, ForUser = userId };
-                Save();
-                return post.PostId;
-            }
         }
 
         // The player with that user id, guid or Facebook id (the live object), or null.

@@ -1,5 +1,6 @@
 // Stand-in of the game's server and CDN for running the game on this machine; not the real server.
-// This file: each player's state as the stand-in keeps it, and the JSON state file it is saved to.
+// This file: each player's state as the stand-in keeps it, the JSON state file it is saved to, and
+// the server's own data (ServerData.json beside the program).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -21,7 +22,20 @@ namespace GameServerStandIn
         public int Gem, Coin, Ticket;
     }
 
-    public class RewardCodeRecord { public int Gem, Coin, Ticket; public string ForUser; }
+    public class RewardCodeRecord { public int Gem, Coin, Ticket; }
+
+    // The server's own data, in the role of its database: the coupon table (code -> reward, once per
+    // player) and the posts every new player receives.
+    public class ServerData
+    {
+        public Dictionary<string, RewardCodeRecord> Codes = new Dictionary<string, RewardCodeRecord>();
+        public List<PostRecord> Posts = new List<PostRecord>();
+
+        public static ServerData Load()
+        {
+            return JsonConvert.DeserializeObject<ServerData>(File.ReadAllText(Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "ServerData.json")));
+        }
+    }
 
     public class PlayerRecord
     {
@@ -80,7 +94,6 @@ namespace GameServerStandIn
         public int NextUserId = 100001;
         public int NextPostId = 1;
         public Dictionary<string, PlayerRecord> Players = new Dictionary<string, PlayerRecord>();
-        public Dictionary<string, RewardCodeRecord> Codes = new Dictionary<string, RewardCodeRecord>();
 
         public PlayerRecord ByGuid(string guid) { return Players.Values.FirstOrDefault(p => p.Guid == guid); }
         public PlayerRecord ByFb(string fb) { return Players.Values.FirstOrDefault(p => p.FbId == fb); }
