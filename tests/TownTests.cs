@@ -335,6 +335,10 @@ public class TownTests
 			host.Wait(1f);
 
 			host = EnterTown(chain);
+			host.Tap("FaceBookBench(Clone)");	// a friend's gift waits first: its popup closed untaken
+			host.Wait(1f);
+			Assert.True(host.Click("CloseBtn"));
+			host.Wait(1f);
 			Assert.Equal("facebook_wait", Clip(GameObject.Find("FaceBookBench(Clone)")));
 			host.Tap("FaceBookBench(Clone)");
 			host.Wait(1f);
@@ -355,8 +359,9 @@ public class TownTests
 		}
 	}
 
-	// W11: a ticket a friend sent waits on the bench; the receive popup lists its sender, and
-	// accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request from Facebook.
+	// The ticket a friend sent (Facebook's pending requests) waits on the bench; the receive popup
+	// lists its sender, and accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request
+	// from Facebook.
 	[Fact]
 	public void ReceivingAFriendsGiftTicket()
 	{
@@ -369,12 +374,6 @@ public class TownTests
 			host.Wait(1f);
 			Assert.True(host.Click("OkBtn"));
 			host.Wait(1f);
-			JSONClass request = new JSONClass();
-			request["id"] = "5001";
-			request["data"] = "ticket";
-			request["from"]["id"] = "10001";
-			request["from"]["name"] = "Alex Baker";
-			Facebook.Unity.FB.ReceivedRequests.Add(request);
 
 			host = EnterTown(chain);
 			Assert.Equal("facebook_wait_new", Clip(GameObject.Find("FaceBookBench(Clone)")));

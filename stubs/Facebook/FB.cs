@@ -1,7 +1,8 @@
 // Stand-in for the Facebook SDK for Unity 7.x (Facebook.Unity: FB facade, AccessToken, result types);
 // it talks to no one. Written for this project. Login signs in one local identity; "/me/friends" answers the
-// friends listed in the Resources text asset Data/Friend; requests and shares succeed locally; payments are
-// answered as cancelled (nothing is ever paid). Callbacks are called synchronously.
+// friends listed in the Resources text asset Data/Friend, and "/me/apprequests" the requests they sent, listed
+// beside them in the same asset; sending requests and shares succeed locally; payments are answered as
+// cancelled (nothing is ever paid). Callbacks are called synchronously.
 // The delegates/interfaces that src/Facebook/Unity/FacebookResult.cs already defines are not repeated here.
 using System;
 using System.Collections.Generic;
@@ -113,9 +114,9 @@ namespace Facebook.Unity
         private static bool s_Initialized;
         private static int s_Counter;
 
-        // Requests that friends sent to the local player ({id, data, from: {id, name}}): none here,
-        // as no one else plays; only a test's own call adds one. DELETE /<id> removes it.
-        public static readonly JSONArray ReceivedRequests = new JSONArray();
+        // Requests that friends sent to the local player ({id, data, from: {id, name}}): the
+        // "apprequests" list of Resources/Data/Friend, read at login. DELETE /<id> removes one.
+        public static JSONArray ReceivedRequests = new JSONArray();
 
         public static bool IsInitialized { get { return s_Initialized; } }
         public static bool IsLoggedIn { get { return AccessToken.CurrentAccessToken != null; } }
@@ -133,6 +134,7 @@ namespace Facebook.Unity
             AccessToken token = new AccessToken("local-token-" + LocalUserId, LocalUserId,
                 DateTime.UtcNow.AddDays(60), permissions);
             AccessToken.CurrentAccessToken = token;
+            ReceivedRequests = FriendData("apprequests");
             JSONClass json = new JSONClass();
             json["user_id"] = token.UserId;
             json["access_token"] = token.TokenString;
@@ -291,22 +293,25 @@ namespace Facebook.Unity
             return p;
         }
 
+        // A list of Resources/Data/Friend ("data": the friends, "apprequests": their requests), or none.
+        private static JSONArray FriendData(string key)
+        {
+            UnityEngine.TextAsset asset = UnityEngine.Resources.Load("Data/Friend") as UnityEngine.TextAsset;
+            JSONNode file = asset == null ? null : JSONNode.Parse(asset.text);
+            return (file == null ? null : file[key] as JSONArray) ?? new JSONArray();
+        }
+
         // The friends of the local identity: the "data" list of Resources/Data/Friend, or none.
         private static JSONClass Friends()
         {
             JSONClass json = new JSONClass();
             JSONArray list = new JSONArray();
-            UnityEngine.TextAsset asset = UnityEngine.Resources.Load("Data/Friend") as UnityEngine.TextAsset;
-            JSONNode file = asset == null ? null : JSONNode.Parse(asset.text);
-            if (file != null)
+            JSONArray data = FriendData("data");
+            for (int i = 0; i < data.Count; i++)
             {
-                JSONNode data = file["data"];
-                for (int i = 0; i < data.Count; i++)
-                {
-                    JSONNode f = data[i];
-                    if (f["id"].Value == LocalUserId) continue;
-                    list.Add(Person(f["id"].Value, f["name"].Value, f["picture"]["data"]["url"].Value));
-                }
+                JSONNode f = data[i];
+                if (f["id"].Value == LocalUserId) continue;
+                list.Add(Person(f["id"].Value, f["name"].Value, f["picture"]["data"]["url"].Value));
             }
             json["data"] = list;
             json["summary"]["total_count"] = list.Count.ToString(CultureInfo.InvariantCulture);
