@@ -167,15 +167,18 @@ public class TownTests
 		}
 	}
 
-	// A server post with a reward code: the event tab lists it, its detail shows the gem
-	// reward, and accepting opens the coupon popup with the code, which pays the gems.
+	// The post a new player receives from the server, with a reward code: the event tab lists it,
+	// its detail shows the rewards of the server's coupon table, and accepting opens the coupon
+	// popup with the code, which pays them.
 	[Fact]
 	public void ReadingMailAndTakingItsReward()
 	{
-		using (var chain = new ServerChain(returning: Returning(1200)))
+		using (var chain = new ServerChain())
 		{
-			chain.Server.AddPost("100001", "Welcome gift", "Thanks for playing", "GIFT-1", 5, 0, 0);
 			Host host = EnterTown(chain);
+			host.Wait(4f);
+			Assert.True(host.Click("CloseBtn"));	// the first day's login reward
+			host.Wait(1f);
 			Assert.Equal("post_left_wait_new", Clip(GameObject.Find("Post(Clone)")));
 			host.Tap("Post(Clone)");
 			host.Wait(1f);
@@ -186,10 +189,12 @@ public class TownTests
 			Assert.Equal("5", Text(host, "reward_cell_Gem/Count"));
 			Assert.True(host.Click("DecideBtn"));
 			host.Wait(0.5f);
-			Assert.Equal("GIFT-1", Text(host, "CouponNumber"));
+			Assert.Equal("WELCOMEGIFT", Text(host, "CouponNumber"));
 			Assert.True(host.Click("CouponPopup(Clone)/Container/OkBtn"));
 			host.Wait(1f);
 			Assert.Equal("15", Text(host, "UserMoneyUI(Clone)/GemBack/Gem"));
+			Assert.Equal("1500", Coins(host));
+			Assert.Equal("5", Text(host, "UserMoneyUI(Clone)/TicketBack/Ticket"));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
@@ -331,6 +336,10 @@ public class TownTests
 			host.Wait(1f);
 
 			host = EnterTown(chain);
+			host.Tap("FaceBookBench(Clone)");	// a friend's gift waits first: its popup closed untaken
+			host.Wait(1f);
+			Assert.True(host.Click("CloseBtn"));
+			host.Wait(1f);
 			Assert.Equal("facebook_wait", Clip(GameObject.Find("FaceBookBench(Clone)")));
 			host.Tap("FaceBookBench(Clone)");
 			host.Wait(1f);
@@ -351,8 +360,9 @@ public class TownTests
 		}
 	}
 
-	// A ticket a friend sent waits on the bench; the receive popup lists its sender, and
-	// accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request from Facebook.
+	// The ticket a friend sent (Facebook's pending requests) waits on the bench; the receive popup
+	// lists its sender, and accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request
+	// from Facebook.
 	[Fact]
 	public void ReceivingAFriendsGiftTicket()
 	{
@@ -365,12 +375,6 @@ public class TownTests
 			host.Wait(1f);
 			Assert.True(host.Click("OkBtn"));
 			host.Wait(1f);
-			JSONClass request = new JSONClass();
-			request["id"] = "5001";
-			request["data"] = "ticket";
-			request["from"]["id"] = "10001";
-			request["from"]["name"] = "Alex Baker";
-			Facebook.Unity.FB.ReceivedRequests.Add(request);
 
 			host = EnterTown(chain);
 			Assert.Equal("facebook_wait_new", Clip(GameObject.Find("FaceBookBench(Clone)")));
@@ -387,7 +391,7 @@ public class TownTests
 		}
 	}
 
-	// The traffic light and a sign play their touch clip and go back to waiting.
+	// The traffic light, a sign and the TV play their touch clip and go back to waiting.
 	[Fact]
 	public void DecorativeTaps()
 	{
@@ -396,10 +400,29 @@ public class TownTests
 			Host host = EnterTown(chain);
 			host.Tap("TrafficLight(Clone)");
 			host.Tap("Sign_3(Clone)");
+			host.Tap("Tv(Clone)");
 			Assert.Equal("traffic_touch", Clip(GameObject.Find("TrafficLight(Clone)")));
 			Assert.Equal("sign_3_touch", Clip(GameObject.Find("Sign_3(Clone)")));
+			Assert.Equal("tv_touch", Clip(GameObject.Find("Tv(Clone)")));
 			host.Wait(3f);
 			Assert.Equal("traffic_wait", Clip(GameObject.Find("TrafficLight(Clone)")));
+			Assert.Equal("tv_wait", Clip(GameObject.Find("Tv(Clone)")));
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
+
+	// A strolling guest without a quest takes a tap with no popup, and the town goes on taking taps.
+	[Fact]
+	public void TappingAGuestWithoutAQuest()
+	{
+		using (var chain = new ServerChain(returning: Returning(1200)))
+		{
+			Host host = EnterTown(chain);
+			host.Tap("World_C_0001(Clone)");
+			host.Wait(1f);
+			Assert.False(PopupUIManager.Instance.IsShowPopup());
+			host.Tap("TrafficLight(Clone)");
+			Assert.Equal("traffic_touch", Clip(GameObject.Find("TrafficLight(Clone)")));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
