@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
 using UnityEngine;
 
@@ -167,11 +168,14 @@ public class Host
 	}
 
 	// The app sent to the background for that many seconds, then back (OnApplicationPause true,
-	// false); no frame runs meanwhile, and the game's clock (the server's time) moves on by them.
+	// false); no frame runs meanwhile, and the clock moves on by them for the whole game and its
+	// server: they are added to the offset that libfaketime reads from FAKETIME_TIMESTAMP_FILE.
 	public void Background(float seconds)
 	{
 		PlayerLoop.Broadcast("OnApplicationPause", true);
-		Extern.SetServerTime(Extern.GetCurTime().AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+		string file = Environment.GetEnvironmentVariable("FAKETIME_TIMESTAMP_FILE");
+		double offset = double.Parse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture);
+		File.WriteAllText(file, "+" + (offset + seconds).ToString(CultureInfo.InvariantCulture));
 		PlayerLoop.Broadcast("OnApplicationPause", false);
 		PlayerLoop.Frame();
 	}

@@ -293,23 +293,17 @@ public class OptionTests
 	}
 
 	// Back from the background after nine minutes the town goes on; after more than ten
-	// minutes (the clock the game reads, the server's, moved on) the Resume scene restarts at Title.
+	// minutes the Resume scene restarts at Title.
 	[Fact]
 	public void LongBackgroundRestartsThroughResume()
 	{
 		using (var chain = new ServerChain())
 		{
-			OpenOptions(chain);
-			PlayerLoop.Broadcast("OnApplicationPause", true);
-			Extern.SetServerTime(Extern.GetCurTime().AddSeconds(540).ToString("yyyy-MM-dd HH:mm:ss"));
-			PlayerLoop.Broadcast("OnApplicationPause", false);
-			PlayerLoop.Frame();
+			Host host = OpenOptions(chain);
+			host.Background(540);
 			Assert.Equal("World", Application.loadedLevelName);
 
-			PlayerLoop.Broadcast("OnApplicationPause", true);
-			Extern.SetServerTime(Extern.GetCurTime().AddSeconds(601).ToString("yyyy-MM-dd HH:mm:ss"));
-			PlayerLoop.Broadcast("OnApplicationPause", false);
-			PlayerLoop.Frame();
+			host.Background(601);
 			Assert.Equal("Resume", Application.loadedLevelName);
 			Until(() => Application.loadedLevelName == "Title");
 			NoErrors();

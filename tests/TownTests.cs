@@ -294,7 +294,8 @@ public class TownTests
 		}
 	}
 
-	// The neon sign asks, plays the ad, pays coins and goes off with the cooldown running.
+	// The neon sign asks, plays the ad, pays coins and goes off with the cooldown running; away
+	// past its 30 minutes (the game restarts through the title), the next ad pays again.
 	[Fact]
 	public void TheNeonSignsAd()
 	{
@@ -308,6 +309,38 @@ public class TownTests
 			Assert.Equal("1300", Coins(host));
 			Assert.Equal("neon_0_off", Clip(GameObject.Find("NeonSign_0(Clone)")));
 			Assert.True(Extern.GetRemainderTimeFromSecond(Config.GetPtr().m_AdsWatchTime) > 0);
+
+			host.Background(1900);
+			ServerChain.Pump(() => Application.loadedLevelName == "Title");
+			host = EnterTown(chain);
+			if (GameObject.Find("DailyRewardPopup(Clone)") != null)	// the clock passed midnight
+			{
+				host.Wait(4f);
+				host.Click("CloseBtn");
+				host.Wait(1f);
+			}
+			int coins = int.Parse(Coins(host));
+			host.Tap("NeonSign_0(Clone)");
+			host.Wait(0.5f);
+			Assert.True(host.Click("YesBtn"));
+			host.Wait(5f);
+			Assert.Equal((coins + 100).ToString(), Coins(host));
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
+
+	// Litter gathers while the game is away: none in a new town, two pieces (one each half hour)
+	// back in the town after an hour.
+	[Fact]
+	public void LitterGathersWhileTheGameIsAway()
+	{
+		using (var chain = new ServerChain(returning: Returning(1200)))
+		{
+			Host host = EnterTown(chain);
+			Assert.Empty(GameObject.FindObjectsOfType<Can>());
+			host.Background(3600);
+			EnterTown(chain);
+			Assert.Equal(2, GameObject.FindObjectsOfType<Can>().Length);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
