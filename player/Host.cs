@@ -207,6 +207,9 @@ public class Host
 		tk2dSprite tk2d = go.GetComponent<tk2dSprite>();
 		if (tk2d != null)
 			sb.Append(" [").Append(tk2d.spriteName).Append(']');
+		SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+		if (renderer != null && renderer.sprite != null)
+			sb.Append(" [").Append(renderer.sprite.name).Append(']').Append(renderer.color == Color.white ? "" : " " + renderer.color);
 		if (go.GetComponent<Camera>() != null)
 			sb.Append(' ').Append(t.position.ToString());
 		SkeletonAnimation skeleton = go.GetComponent<SkeletonAnimation>();

@@ -70,7 +70,7 @@ public class RoundTests
 		{
 			Host host = EnterRound(chain);
 			Assert.Equal("80", Text(host, "ReadyEffect(Clone)/Banner/Goal"));
-			Assert.NotNull(host.Find("GrillShopHall(Clone)/Hall_Back"));
+			Assert.Contains("  Hall_Back [hall_back_0]\n  Hall_Back_Front [hall_back_0] RGBA(1.000, 1.000, 1.000, 0.000)\n", host.Screen());	// its front clear
 			Assert.NotNull(host.Find("Trash"));
 			Assert.NotNull(host.Find("Grill(Clone)/M_3001_1"));
 			host.Wait(1.5f);
@@ -240,6 +240,7 @@ public class RoundTests
 			Assert.Equal("hall_back_1", back.sprite.name);	// from 70 % of the round
 			Assert.Equal("hall_back_2", front.sprite.name);
 			Assert.Equal(1f, front.color.a);	// opaque from 90 %
+			Assert.Contains("  Hall_Back [hall_back_1]\n  Hall_Back_Front [hall_back_2]\n", host.Screen());	// plain white shows no colour
 			Assert.Equal("animation", host.Find("TimeOver(Clone)").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.Null(GameObject.Find("Warning(Clone)"));
 			Assert.Equal(CUSTOMER_STATE.GET_OUT, Guest("C_1001").m_State);
