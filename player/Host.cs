@@ -118,6 +118,8 @@ public class Host
 
 	public void Drag(string from, string to) { Drag(Find(from), Find(to)); }
 
+	// Released on the last step's frame, as a swipe ends with the finger still moving, so the
+	// release carries that step's speed.
 	public void Drag(GameObject from, GameObject to)
 	{
 		Vector3 start = PlayerLoop.ScreenOf(from);
@@ -129,7 +131,6 @@ public class Host
 			PlayerLoop.SetMouse(Vector3.Lerp(start, end, i / 5f), true);
 			PlayerLoop.Frame();
 		}
-		PlayerLoop.Frame();
 		PlayerLoop.SetMouse(end, false);
 		PlayerLoop.Frame();
 	}

@@ -98,8 +98,9 @@ public class StageTests
 		}
 	}
 
-	// A drag turns the carousel 2 degrees a frame, the release flings it on, and it stays within
-	// [0, stages x 30] degrees. The turn is read from the bottom slot's place on the ellipse.
+	// A drag turns the carousel 2 degrees a frame, the release of a swipe flings it on until it
+	// slows to a stop, and it stays within [0, stages x 30] degrees. The turn is read from the
+	// bottom slot's place on the ellipse.
 	[Fact]
 	public void DraggingSpinsTheCarouselWithinItsLimits()
 	{
@@ -117,12 +118,19 @@ public class StageTests
 			host.Wait(2f);
 			Assert.Equal(0f, turned(), 1);
 
-			// Ten held frames of 10 px turn 20 degrees; the release frame already flings 5 more.
-			Drag(900f, 800f);
+			// The player's swipe from stage 3 to stage 1: five moving frames turn 10 degrees; the
+			// release frame already flings 5 more, and the fling dies out within about two seconds.
+			host.Drag("Stage_3", "Stage_1");
 			float atRelease = turned();
-			Assert.Equal(25f, atRelease, 1);
+			Assert.Equal(15f, atRelease, 1);
+			host.Wait(1f);
+			float moving = turned();
+			Assert.True(moving > atRelease + 10f);
 			host.Wait(2f);
-			Assert.True(turned() > atRelease + 10f);
+			float stopped = turned();
+			Assert.True(stopped > moving);
+			host.Wait(1f);
+			Assert.Equal(stopped, turned());
 
 			for (int i = 0; i < 6; i++)
 			{
