@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Globalization;
+using System.IO;
 using System.Text;
 using UnityEngine;
 
@@ -117,6 +118,8 @@ public class Host
 
 	public void Drag(string from, string to) { Drag(Find(from), Find(to)); }
 
+	// Released on the last step's frame, as a swipe ends with the finger still moving, so the
+	// release carries that step's speed.
 	public void Drag(GameObject from, GameObject to)
 	{
 		Vector3 start = PlayerLoop.ScreenOf(from);
@@ -128,7 +131,6 @@ public class Host
 			PlayerLoop.SetMouse(Vector3.Lerp(start, end, i / 5f), true);
 			PlayerLoop.Frame();
 		}
-		PlayerLoop.Frame();
 		PlayerLoop.SetMouse(end, false);
 		PlayerLoop.Frame();
 	}
@@ -167,11 +169,14 @@ public class Host
 	}
 
 	// The app sent to the background for that many seconds, then back (OnApplicationPause true,
-	// false); no frame runs meanwhile, and the game's clock (the server's time) moves on by them.
+	// false); no frame runs meanwhile, and the clock moves on by them for the whole game and its
+	// server: they are added to the offset that libfaketime reads from FAKETIME_TIMESTAMP_FILE.
 	public void Background(float seconds)
 	{
 		PlayerLoop.Broadcast("OnApplicationPause", true);
-		Extern.SetServerTime(Extern.GetCurTime().AddSeconds(seconds).ToString("yyyy-MM-dd HH:mm:ss", CultureInfo.InvariantCulture));
+		string file = Environment.GetEnvironmentVariable("FAKETIME_TIMESTAMP_FILE");
+		double offset = double.Parse(File.ReadAllText(file).Trim(), CultureInfo.InvariantCulture);
+		File.WriteAllText(file, "+" + (offset + seconds).ToString(CultureInfo.InvariantCulture));
 		PlayerLoop.Broadcast("OnApplicationPause", false);
 		PlayerLoop.Frame();
 	}
@@ -203,6 +208,9 @@ public class Host
 		tk2dSprite tk2d = go.GetComponent<tk2dSprite>();
 		if (tk2d != null)
 			sb.Append(" [").Append(tk2d.spriteName).Append(']');
+		SpriteRenderer renderer = go.GetComponent<SpriteRenderer>();
+		if (renderer != null && renderer.sprite != null)
+			sb.Append(" [").Append(renderer.sprite.name).Append(']').Append(renderer.color == Color.white ? "" : " " + renderer.color);
 		if (go.GetComponent<Camera>() != null)
 			sb.Append(' ').Append(t.position.ToString());
 		SkeletonAnimation skeleton = go.GetComponent<SkeletonAnimation>();
