@@ -17,18 +17,15 @@ public class CoffeeTests
 {
 	const BindingFlags Private = BindingFlags.Instance | BindingFlags.NonPublic;
 
-	// A player with the coffee restaurant bought and its first three stages played; the mixer,
-	// which no stage opens, and its stuff kept at level 1 by the server.
+	// A player with the coffee restaurant bought and its first eight stages played, so that the
+	// items of the stages up to the mixer's (9) are open.
 	static PlayerRecord Owner()
 	{
 		var p = new PlayerRecord { Id = "100001", Coin = 1000, Gem = 10, Ticket = 3, DailyId = 0, DailyDate = DateTime.UtcNow.ToString("yyyy-MM-dd") };
 		p.OpenAreas.Add("A_0003");
 		p.OpenAreas.Add("A_0001");
-		for (int stage = 1; stage <= 3; stage++)
+		for (int stage = 1; stage <= 8; stage++)
 			p.StagesOf("A_0001")[stage] = new StageRecord { Score = 100, Star = 2 };
-		p.ItemsOf("A_0001", "0")["M_1004"] = 1;
-		p.ItemsOf("A_0001", "1")["M_1004"] = 1;
-		p.ItemsOf("A_0001", "2")["S_1017"] = 1;
 		return p;
 	}
 
@@ -193,7 +190,7 @@ public class CoffeeTests
 		}
 	}
 
-	// A1-3 in stage 4 (cookie G_1008): a cookie dragged from its button onto the oven closes it,
+	// A1-3 in stage 5 (cookie G_1008): a cookie dragged from its button onto the oven closes it,
 	// bakes for the operation time and waits baked; pressed, the oven opens on a baked cookie that
 	// is the goods itself. A cookie left past the burn time opens burnt and goes in the bin. With
 	// the booster IT_0007 the oven opens by itself and nothing burns.
@@ -202,7 +199,7 @@ public class CoffeeTests
 	{
 		using (var chain = new ServerChain(returning: Owner()))
 		{
-			Host host = EnterCoffeeShop(chain, 4);
+			Host host = EnterCoffeeShop(chain, 5);
 			GameObject oven = host.Find("M_1003");
 			Assert.Equal("wait", Clip(oven));
 			int lv = GameManager.GetPtr().m_Info.GetInfo(StuffItems.S_1009).Lv;
@@ -247,17 +244,14 @@ public class CoffeeTests
 		}
 	}
 
-	// A1-4: no stage of A_0001 opens the mixer, so it is built as CoffeeShop.CreateMixer builds it
-	// (with its tables) at the level the server keeps. Pressed, it starts, plays its x5 clip over
-	// and over until the operation time is up, ends, and puts a mixed drink on its table.
+	// A1-4 in stage 9, which opens the mixer (with its tables): pressed, it starts, plays its x5 clip
+	// over and over until the operation time is up, ends, and puts a mixed drink on its table.
 	[Fact]
 	public void MixerMixesADrinkOntoItsTable()
 	{
 		using (var chain = new ServerChain(returning: Owner()))
 		{
-			Host host = EnterCoffeeShop(chain, 4);
-			Call(GameObject.FindObjectOfType<CoffeeShop>(), "CreateMixer");
-			PlayerLoop.Frame();
+			Host host = EnterCoffeeShop(chain, 9);
 			GameObject mixer = host.Find("M_1004");
 			Assert.Equal("wait", Clip(mixer));
 

@@ -138,7 +138,7 @@ public class GrillTests
 	// A returning player who cleared the stages before the given one (the stage data then opens its
 	// items, as STAGE_INFO's reply does); logs in, downloads the bundle and starts the stage as
 	// StartPopup does (Extern.GoScene(GAME)); returns once the ready banner has left.
-	static PlayerRecord Returning(string id, int stage)
+	internal static PlayerRecord Returning(string id, int stage)
 	{
 		var p = new PlayerRecord { Id = id, Coin = 1200, Gem = 10, Ticket = 3, DailyId = 0, DailyDate = System.DateTime.UtcNow.ToString("yyyy-MM-dd") };
 		p.OpenAreas.Add("A_0003");
@@ -204,15 +204,15 @@ public class GrillTests
 		}
 	}
 
-	// A3-3: stage 5 opens the fried onion (one onion table at slot level 1). A press fries it for half
+	// A3-3: stage 7 opens the fried onion (one onion table at slot level 1). A press fries it for half
 	// the operation time, then the second half; the onion (a Bowl holding S_3014, G_3039) lands on
-	// the onion table and is served to the guest who ordered it.
+	// the onion table and is served to the stage's first guest, who ordered it.
 	[Fact]
 	public void FriedOnionPressedFriesAndServesAnOnion()
 	{
-		using (var chain = new ServerChain(null, Returning("100052", 5)))
+		using (var chain = new ServerChain(null, Returning("100052", 7)))
 		{
-			Host host = EnterRound(chain, 5);
+			Host host = EnterRound(chain, 7);
 			GameObject onion = host.Find("M_3003");
 			Assert.Equal("1_wait_lv1", Clip(onion));
 			host.Tap("M_3003");
@@ -227,9 +227,9 @@ public class GrillTests
 			Assert.Equal(GoodsItems.G_3039, fried.m_CompleteGoods);
 			Assert.Equal(new Vector3(655f, -295f, -161f), fried.transform.position);
 
-			Customer guest = SeatedGuest("C_1003");
+			Customer guest = SeatedGuest("C_0002");
 			Assert.Contains(GoodsItems.G_3039, guest.m_OrderList);
-			host.Drag("B_0000", "C_1003(Clone)");
+			host.Drag("B_0000", "C_0002(Clone)");
 			Assert.DoesNotContain(GoodsItems.G_3039, guest.m_OrderList);
 			Assert.True(fried == null);
 			Assert.Empty(PlayerLoop.Exceptions);

@@ -152,7 +152,7 @@ public class PastaTests
 
 	// A2-2 and the layered bowl: noodles and olive oil in a pan cook for the operation time, the
 	// pan is dragged onto a bowl (aglio olio in Layer_0; a fresh pan takes its place), basil on top
-	// (Layer_1), and the two guests of stage 1 are served what they ordered. A pan left done burns.
+	// (Layer_1), and the first two guests of stage 1 are served what they ordered. A pan left done burns.
 	[Fact]
 	public void PanCooksNoodlesWithASauceIsEmptiedIntoABowlAndBurnsIfLeft()
 	{
@@ -247,8 +247,8 @@ public class PastaTests
 		}
 	}
 
-	// A2-3: the pizza oven, opened on stage 1 in a copy of the data (no stage of cdn/data opens
-	// it): a press cooks for the operation time (8 s) and puts a pizza on the pizza table.
+	// A2-3: the pizza oven, opened on stage 1 in a copy of the data (cdn/data opens it on stage 6):
+	// a press cooks for the operation time (8 s) and puts a pizza on the pizza table.
 	[Fact]
 	public void PizzaOvenBakesAPizzaOntoThePizzaTable()
 	{

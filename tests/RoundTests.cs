@@ -1,4 +1,3 @@
-using System.IO;
 using System.Linq;
 using SimpleJSON;
 using GameServerStandIn;
@@ -7,7 +6,8 @@ using Xunit;
 
 // Issue 13: the round common to the four restaurants (jobs.md "Game — round flow", P1-P14), played
 // in the first restaurant (A_0003, stage 1: guests C_0001 for a rare steak G_3001 and C_1001 for a
-// medium one G_3004, 90 s) on the server and CDN stand-in, with the player's commands.
+// medium one G_3004 first, four guests in 90 s; stage 6, whose guests outlast its 130 s) on the
+// server and CDN stand-in, with the player's commands.
 [Collection("engine")]
 public class RoundTests
 {
@@ -76,14 +76,14 @@ public class RoundTests
 			host.Wait(1.5f);
 			Assert.Null(GameObject.Find("ReadyEffect(Clone)"));
 			Assert.Equal("01:29", Text(host, "PlayTime"));	// 90 s, running since the banner left
-			Assert.Equal("0/2", Text(host, "MaxPlayer"));
-			Assert.Equal(new[] { "thema_A_0003", "C_0001", "C_1001" },	// the queue of the stage's guests (the third order needs a booster)
+			Assert.Equal("0/4", Text(host, "MaxPlayer"));
+			Assert.Equal(new[] { "thema_A_0003", "C_0001", "C_1001", "C_0001", "C_1001" },	// four queue icons (the fifth order needs a booster)
 				host.Find("ShopIcon").GetComponentsInChildren<UISprite>().Select(s => s.spriteName).ToArray());
 
 			host.Wait(8f);	// the first enters after NextGenTime (4 s) and walks to its chair (3 s)
 			Customer first = Guest("C_0001");
 			Assert.Equal(CUSTOMER_STATE.WAIT, first.m_State);
-			Assert.Equal("2/2", Text(host, "MaxPlayer"));
+			Assert.Equal("2/4", Text(host, "MaxPlayer"));
 			Assert.NotNull(host.Find("Order_UI/G_3001/Layer_0"));
 			UIProgressBar patience = host.Find("Order_UI/WaitBar").GetComponent<UIProgressBar>();
 			float before = patience.value;
@@ -198,42 +198,20 @@ public class RoundTests
 		}
 	}
 
-	// A copy of the CDN whose stage 1 guests wait 120 s (more than the round), with the area's bundle.
-	static string PatientGuestsCdn()
-	{
-		string cdn = ServerChain.CopyCdn();
-		string table = Path.Combine(cdn, "data", "MySource_A_0003.json");
-		string text = File.ReadAllText(table);
-		string stage1 = "\"wait_time\": 30, \"next_gem_time\": 4, \"max_gold\": 390";
-		Assert.Contains(stage1, text);
-		File.WriteAllText(table, text.Replace(stage1, stage1.Replace("30", "120")));
-		string from = Path.Combine(PlayerLoop.ResourcesRoot, "..", "cdn", "bundles", "A_0003");
-		string to = Path.Combine(cdn, "bundles", "A_0003");
-		Directory.CreateDirectory(to);
-		foreach (string file in Directory.GetFiles(from))
-			File.Copy(file, Path.Combine(to, Path.GetFileName(file)));
-		return cdn;
-	}
-
-	// P11, P12, P13, P14: one guest served, the other still waiting when the clock runs out: the
-	// hall darkens late in the round, the warning shows at 10 s, time over sends every guest away,
-	// the coins are sent with STAGE_CLEAR, and the result counts up to the score the server
-	// recorded, with its star, then OK goes back to the stage map.
+	// P11, P12, P13: a later stage (6) left alone: its guests outlast the play time, the hall
+	// darkens late in the round, the warning shows at 10 s, time over sends every guest away, the
+	// score is sent with STAGE_CLEAR and the result shows the failed round; OK goes back to the
+	// stage map.
 	[Fact]
-	public void TimeOverSendsTheScoreAndTheResultShowsIt()
+	public void ALaterStageLeftAloneRunsIntoTimeOver()
 	{
-		using (var chain = new ServerChain(PatientGuestsCdn()))
+		using (var chain = new ServerChain(null, GrillTests.Returning("100053", 6)))
 		{
-			Host host = EnterRound(chain);
+			Host host = EnterRound(chain, 6);
 			host.Wait(1.5f);
-			PlateSteak(host, "S_3002", 4.5f);
-			ServerChain.Pump(() => Guest("C_0001").m_State == CUSTOMER_STATE.WAIT);
-			host.Drag("B_3001", "C_0001(Clone)");
-			host.Wait(2f);
-			host.Tap("Cash_0");
-
-			RunUntil(() => Text(host, "PlayTime") == "00:09", 80f);
+			RunUntil(() => Text(host, "PlayTime") == "00:09", 135f);
 			Assert.NotNull(host.Find("Warning(Clone)"));
+			Assert.False(Shop.m_bGameOver);
 			host.Wait(10f);
 			SpriteRenderer back = host.Find("Hall_Back").GetComponent<SpriteRenderer>();
 			SpriteRenderer front = host.Find("Hall_Back_Front").GetComponent<SpriteRenderer>();
@@ -242,21 +220,17 @@ public class RoundTests
 			Assert.Equal(1f, front.color.a);	// opaque from 90 %
 			Assert.Equal("animation", host.Find("TimeOver(Clone)").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.Null(GameObject.Find("Warning(Clone)"));
-			Assert.Equal(CUSTOMER_STATE.GET_OUT, Guest("C_1001").m_State);
+			Assert.NotEmpty(Object.FindObjectsOfType<Customer>());
+			Assert.All(Object.FindObjectsOfType<Customer>(), guest => Assert.Equal(CUSTOMER_STATE.GET_OUT, guest.m_State));
 			ServerChain.Pump(() => GameObject.Find("ResultPopup(Clone)") != null);
-			StageRecord record = chain.Server.GetPlayer(Config.GetPtr().GUID).StagesOf("A_0003")[1];
-			Assert.Equal(96, record.Score);
-			Assert.Equal(1, record.Star);
-			Assert.Equal("80", Text(host, "ReceiptsScore"));
-			Assert.Equal("16", Text(host, "TipScore"));
+			StageRecord record = chain.Server.GetPlayer(Config.GetPtr().GUID).StagesOf("A_0003")[6];
+			Assert.Equal(0, record.Score);
+			Assert.Equal(0, record.Star);
 			Assert.Equal("0", Text(host, "TimeBonusScore"));
-			Assert.Null(GameObject.Find("Back2"));	// the first goal reached: the success back
+			Assert.Null(GameObject.Find("Back1"));	// under the first goal: the failed back
 
-			host.Wait(4f);
-			Assert.Equal("96", Text(host, "TotalScore"));
-			Assert.Equal("star_1", host.Find("StarEffect").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
-			Assert.Equal("jem", host.Find("GemEffect_0").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
-			Assert.Equal("1star", host.Find("PopupNorma(Clone)").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+			host.Wait(3f);
+			Assert.Equal("fail", host.Find("StarEffect").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.True(host.Click("OKBtn"));
 			host.Wait(2f);
 			Assert.NotNull(Object.FindObjectOfType<CycleStageManager>());
@@ -264,29 +238,41 @@ public class RoundTests
 		}
 	}
 
-	// P2 (unserved), P12: both guests leave angry when their patience runs out; the last one ends
-	// the round, the clock left is paid as time bonus, and the result shows a failed round.
+	// P2 (unserved), P12, P13, P14: one guest served, the other three leave angry when their
+	// patience runs out; the last one ends the round, the clock left is paid as time bonus, and the
+	// result counts up to the score the server recorded, with its star.
 	[Fact]
 	public void WhenTheLastGuestLeavesTheClockLeftIsPaidAsTimeBonus()
 	{
 		using (var chain = new ServerChain())
 		{
 			Host host = EnterRound(chain);
-			ServerChain.Pump(() => GameObject.Find("C_1001(Clone)") != null && Guest("C_1001").m_State == CUSTOMER_STATE.WAIT);
-			RunUntil(() => GameObject.Find("Ment_UI(Clone)") != null, 41f);	// 30 s of the stage + 10 s of the goods
-			Assert.Equal("Too slow!", Text(host, "Ment_UI(Clone)/Text"));
-			RunUntil(() => Shop.m_bGameOver, 5f);
+			host.Wait(1.5f);
+			PlateSteak(host, "S_3002", 4.5f);
+			ServerChain.Pump(() => Guest("C_0001").m_State == CUSTOMER_STATE.WAIT);
+			host.Drag("B_3001", "C_0001(Clone)");
+			host.Wait(2f);
+			host.Tap("Cash_0");
+			RunUntil(() => GameObject.Find("Ment_UI(Clone)") != null && Text(host, "Ment_UI(Clone)/Text") == "Too slow!", 60f);
+			RunUntil(() => Shop.m_bGameOver, 15f);
 			int remaining = Shop.m_TimeBonus.INT;
-			Assert.InRange(remaining, 30, 40);
+			Assert.InRange(remaining, 20, 35);
 			ServerChain.Pump(() => GameObject.Find("ResultPopup(Clone)") != null);
 			Assert.Equal("00:00", Text(host, "PlayTime"));
-			Assert.Equal(remaining * 2, Shop.m_TotalCoin.INT);	// the area's TimeBonus: 2 coins a second
-			Assert.Equal(remaining * 2, chain.Server.GetPlayer(Config.GetPtr().GUID).StagesOf("A_0003")[1].Score);
-			Assert.Equal("0", Text(host, "ReceiptsScore"));
+			Assert.Equal(96 + remaining * 2, Shop.m_TotalCoin.INT);	// the area's TimeBonus: 2 coins a second
+			StageRecord record = chain.Server.GetPlayer(Config.GetPtr().GUID).StagesOf("A_0003")[1];
+			Assert.Equal(96 + remaining * 2, record.Score);
+			Assert.Equal(1, record.Star);
+			Assert.Equal("80", Text(host, "ReceiptsScore"));
+			Assert.Equal("16", Text(host, "TipScore"));
 			Assert.Equal((remaining * 2).ToString(), Text(host, "TimeBonusScore"));
-			Assert.Null(GameObject.Find("Back1"));	// under the first goal: the failed back
-			host.Wait(3f);
-			Assert.Equal("fail", host.Find("StarEffect").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+			Assert.Null(GameObject.Find("Back2"));	// the first goal reached: the success back
+
+			host.Wait(4f);
+			Assert.Equal((96 + remaining * 2).ToString(), Text(host, "TotalScore"));
+			Assert.Equal("star_1", host.Find("StarEffect").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+			Assert.Equal("jem", host.Find("GemEffect_0").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+			Assert.Equal("1star", host.Find("PopupNorma(Clone)").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}

@@ -5,10 +5,10 @@ using UnityEngine;
 using Xunit;
 
 // Issue 13, P7: special guests, whose feature comes from the guest table's hurdle and whose
-// feature value comes from the stage order's hrudle. The grill's stage 5 (A_0003) brings C_1003
+// feature value comes from the stage order's hrudle. The grill's stage 9 (A_0003) brings C_1003
 // (PLAYTIME_BUFF 10 s) first, for fried onions G_3039 from the fryer M_3003, then C_0001, then
 // C_1002 (HIDE_ORDER, hidden 4 s), then C_0003 (TIP_2X, 2: the tip paid twice); values in
-// cdn/data (MySource_guest.json hurdle, MySource_A_0003.json stages 3-5 hrudle).
+// cdn/data (MySource_guest.json hurdle, MySource_A_0003.json stages 4-10 hrudle).
 [Collection("engine")]
 public class SpecialGuestTests
 {
@@ -46,7 +46,7 @@ public class SpecialGuestTests
 	{
 		using (var chain = new ServerChain())
 		{
-			Host host = RoundTests.EnterRound(chain, 5);
+			Host host = RoundTests.EnterRound(chain, 9);
 			host.Wait(1.5f);
 			host.Tap("M_3003");	// the fryer: fried onions (G_3039) on its table as B_0000
 			ServerChain.Pump(() => Waiting("C_1003") && Object.FindObjectsOfType<Bowl>().Any(b => b.m_CompleteGoods == GoodsItems.G_3039));

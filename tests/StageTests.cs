@@ -57,7 +57,7 @@ public class StageTests
 	static int Coin() { return ModelManager.GetInstance().GetUserData().Coin; }
 
 	// W3 + C1: the tap bounces the shop, the loading bar shows while the area's bundle downloads,
-	// then the fade leads to the stage map: five stages (the try stage marked), the next stages'
+	// then the fade leads to the stage map: ten stages (the try stage marked), the next stages'
 	// unlock hints from the bundle, the side menus and the wallet.
 	[Fact]
 	public void TappingTheRestaurantLoadsItsStageMap()
@@ -68,9 +68,9 @@ public class StageTests
 
 			Assert.Equal("CircleStage", Application.loadedLevelName);
 			Assert.Equal(1, GameExtern.GetPtr().Stage);
-			for (int n = 1; n <= 5; n++)
+			for (int n = 1; n <= 10; n++)
 				Assert.NotNull(Seek(host, "Stage_" + n));
-			Assert.Null(Seek(host, "Stage_6"));
+			Assert.Null(Seek(host, "Stage_11"));
 			Assert.Equal("icon_2", Sprite(host, "Stage_1/Icon"));
 			Assert.Equal("icon_0", Sprite(host, "Stage_2/Icon"));
 			Assert.Equal("2", Text(host, "Stage_2/Number"));
@@ -124,12 +124,12 @@ public class StageTests
 			host.Wait(2f);
 			Assert.True(turned() > atRelease + 10f);
 
-			for (int i = 0; i < 6; i++)
+			for (int i = 0; i < 12; i++)
 			{
 				Drag(900f, 700f);
 				host.Wait(2f);
 			}
-			Assert.InRange(turned(), 150f, 155f);
+			Assert.InRange((turned() + 360f) % 360f, 300f, 305f);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
@@ -340,7 +340,7 @@ public class StageTests
 			Host host = EnterStageMap(chain);
 			Assert.True(host.Click("InfoBtn"));
 			host.Wait(2f);
-			Assert.Equal("3/15", Text(host, "LevelUpPopup(Clone)/Bg/StarCount"));
+			Assert.Equal("3/30", Text(host, "LevelUpPopup(Clone)/Bg/StarCount"));
 			Assert.Equal("levelup_2", Sprite(host, "LevelUpPopup(Clone)/Bg/Star_0"));
 			Assert.Equal("1_wait", host.Find("LevelUpStar(Clone)/Star").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.True(host.Click("OKBtn"));
@@ -430,24 +430,24 @@ public class StageTests
 	public void AShareableStageOffersAFacebookShareAfterTheRound()
 	{
 		PlayerRecord p = ThreeStars();
-		for (int stage = 2; stage <= 4; stage++)
+		for (int stage = 2; stage <= 9; stage++)
 			p.StagesOf("A_0003")[stage] = new StageRecord { Score = 200, Star = 1 };
 		using (var chain = new ServerChain(returning: p))
 		{
 			Host host = EnterStageMap(chain);
 			Facebook.Unity.FB.LogInWithReadPermissions(null, null);
-			GameExtern.GetPtr().Stage = 5;
-			Config.GetPtr().SetFocusStage(AreaItems.A_0003, 5);
+			GameExtern.GetPtr().Stage = 10;
+			Config.GetPtr().SetFocusStage(AreaItems.A_0003, 10);
 			int coin = Coin();
 			Extern.GoScene(SCENE.CIRCLE_STAGE, SCENE.GAME);
 			ServerChain.Pump(() => Seek(host, "FacebookSharePopup(Clone)") != null);
 			host.Wait(1f);
-			Assert.Equal(Extern.GetMsg("FB_SHARE_MENT_A_0003_5"), Text(host, "FacebookSharePopup(Clone)/Bg/Explain"));
+			Assert.Equal(Extern.GetMsg("FB_SHARE_MENT_A_0003_10"), Text(host, "FacebookSharePopup(Clone)/Bg/Explain"));
 
 			Assert.True(host.Click("OkBtn"));
 			host.Wait(1.5f);
 			Assert.Null(Seek(host, "FacebookSharePopup(Clone)"));
-			Assert.True(Config.GetPtr().IsDoneShare("A_0003_5"));
+			Assert.True(Config.GetPtr().IsDoneShare("A_0003_10"));
 			Assert.True(Coin() > coin);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}

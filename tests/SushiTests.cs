@@ -30,8 +30,8 @@ public class SushiTests
 		return owner;
 	}
 
-	// A copy of the CDN whose stage 1 of A_0004 also opens this machine and its stuff (no stage of
-	// the shipped data opens the fried shrimp or the green tea).
+	// A copy of the CDN whose stage 1 of A_0004 also opens this machine and its stuff (the shipped
+	// data opens the fried shrimp on stage 6, the green tea on stage 8).
 	static string CdnOpening(string machine, string stuff)
 	{
 		string cdn = ServerChain.CopyCdn();

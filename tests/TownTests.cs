@@ -55,12 +55,12 @@ public class TownTests
 	[Fact]
 	public void BuyingTheNextRestaurant()
 	{
-		using (var chain = new ServerChain(returning: Returning(5000, 2, 2, 2, 1, 1)))
+		using (var chain = new ServerChain(returning: Returning(5000, 2, 2, 2, 1, 1, 1, 1, 1, 1, 1)))
 		{
 			Host host = EnterTown(chain, "A_0003");
 			host.Tap("Shop_A_0004");
 			host.Wait(2f);
-			Assert.Equal("Steak Grill(8/12)", Text(host, "PreviousStarCount"));
+			Assert.Equal("Steak Grill(13/30)", Text(host, "PreviousStarCount"));
 			Assert.False(host.Find("OpenBtn_0").GetComponent<UIButton>().isEnabled);
 			Assert.True(host.Click("OpenBtn_3"));
 			Assert.True(host.Click("YesBtn"));
@@ -98,21 +98,20 @@ public class TownTests
 		}
 	}
 
-	// W5: a restaurant whose collect time has passed pays its grade's income (8 stars: grade 2,
-	// 200 coins) with the coin effects, and the next collect is a day away.
+	// W5: a restaurant never collected pays its grade's income once it holds 25 stars (grade 4,
+	// 400 coins) with the coin effects, and the next collect is a day away.
 	[Fact]
 	public void CollectingARestaurantsIncome()
 	{
-		PlayerRecord p = Returning(1200, 2, 2, 2, 1, 1);
-		p.RestaurantTime["A_0003"] = "2020-01-01 00:00:00";
+		PlayerRecord p = Returning(1200, 3, 3, 3, 3, 3, 3, 3, 2, 1, 1);
 		using (var chain = new ServerChain(returning: p))
 		{
 			Host host = EnterTown(chain);
 			host.Tap("Shop_A_0003/StarIcon");
 			host.Wait(0.5f);
-			Assert.Equal("+200", Text(host, "GetCoinEffect(Clone)/Label"));
-			Assert.Equal("star_2", Clip(GameObject.Find("ComeInEffect(Clone)")));
-			Assert.Equal("1400", Coins(host));
+			Assert.Equal("+400", Text(host, "GetCoinEffect(Clone)/Label"));
+			Assert.Equal("star_4", Clip(GameObject.Find("ComeInEffect(Clone)")));
+			Assert.Equal("1600", Coins(host));
 			Assert.True(Extern.GetRemainderTimeFromSecond(ModelManager.GetInstance().GetUserData().GetNextRestaurantTime(AreaItems.A_0003)) > 80000);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
