@@ -168,9 +168,8 @@ public class GameInterface : MonoBehaviour
 		UpdateCoin();
 
 		// Fills the four visible queue slots, each taking the first name from the customer icon
-		// list; a round of fewer guests fills only as many (as AddNextCustomerIcon stops on an
-		// empty list).
-		for (int i = 0; i < MAX_NEXT_ICON && CustomerManager.GetPtr().m_CustomerIconList.Count > 0; i++)
+		// list.
+		for (int i = 0; i < MAX_NEXT_ICON; i++)
 			CreateNextCustomerIcon (i, new Vector3(1.0f, 1.0f, 1.0f));
 	}
 
