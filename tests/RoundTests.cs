@@ -238,9 +238,10 @@ public class RoundTests
 		}
 	}
 
-	// P2 (unserved), P12, P13, P14: one guest served, the other three leave angry when their
+	// P2 (unserved), P12, P13, P14, G6: one guest served, the other three leave angry when their
 	// patience runs out; the last one ends the round, the clock left is paid as time bonus, and the
-	// result counts up to the score the server recorded, with its star.
+	// result counts up to the score the server recorded, with its star. Back on the stage map the
+	// tourist, whose trigger is a first star, gives his quest: rounds finished without the trash can.
 	[Fact]
 	public void WhenTheLastGuestLeavesTheClockLeftIsPaidAsTimeBonus()
 	{
@@ -273,6 +274,13 @@ public class RoundTests
 			Assert.Equal("star_1", host.Find("StarEffect").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.Equal("jem", host.Find("GemEffect_0").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
 			Assert.Equal("1star", host.Find("PopupNorma(Clone)").GetComponent<SkeletonAnimation>().state.GetCurrent(0).Animation.Name);
+
+			Assert.True(host.Click("OKBtn"));
+			ServerChain.Pump(() => GameObject.Find("QuestPopup(Clone)") != null);
+			host.Wait(2f);
+			Assert.Equal("Tourist", Text(host, "QuestPopup(Clone)/Bg/CharacterName"));
+			Assert.Equal("Finish 3 rounds without using the trash can.", Text(host, "QuestPopup(Clone)/Bg/Explain"));
+			Assert.Equal("0/3", Text(host, "QuestPopup(Clone)/Bg/MissionCount"));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
