@@ -165,8 +165,9 @@ public class TownTests
 		}
 	}
 
-	// W8: a server post with a reward code: the event tab lists it, its detail shows the gem
-	// reward, and accepting opens the coupon popup with the code, which pays the gems.
+	// W8: a server post with a reward code: the event tab lists it beside the CDN's notice, its
+	// detail shows the gem reward, and accepting opens the coupon popup with the code, which pays
+	// the gems.
 	[Fact]
 	public void ReadingMailAndTakingItsReward()
 	{
@@ -180,7 +181,8 @@ public class TownTests
 			Assert.True(host.Click("EventTapBtn"));
 			host.Wait(0.5f);
 			Assert.Equal("Welcome gift", Text(host, "EventScrollView/Grid/cell_1/MailTitle"));
-			Assert.True(host.Click("MoreBtn"));
+			Assert.Equal("Welcome", Text(host, "EventScrollView/Grid/cell_N_0001/MailTitle"));
+			Assert.True(host.Click("cell_1/MoreBtn"));
 			Assert.Equal("5", Text(host, "reward_cell_Gem/Count"));
 			Assert.True(host.Click("DecideBtn"));
 			host.Wait(0.5f);
