@@ -56,12 +56,12 @@ public class TownTests
 	[Fact]
 	public void BuyingTheNextRestaurant()
 	{
-		using (var chain = new ServerChain(returning: Returning(5000, 2, 2, 2, 1, 1)))
+		using (var chain = new ServerChain(returning: Returning(5000, 2, 2, 2, 1, 1, 1, 1, 1, 1, 1)))
 		{
 			Host host = EnterTown(chain, "A_0003");
 			host.Tap("Shop_A_0004");
 			host.Wait(2f);
-			Assert.Equal("Steak Grill(8/12)", Text(host, "PreviousStarCount"));
+			Assert.Equal("Steak Grill(13/30)", Text(host, "PreviousStarCount"));
 			Assert.False(host.Find("OpenBtn_0").GetComponent<UIButton>().isEnabled);
 			Assert.True(host.Click("OpenBtn_3"));
 			Assert.True(host.Click("YesBtn"));
@@ -99,21 +99,20 @@ public class TownTests
 		}
 	}
 
-	// A restaurant whose collect time has passed pays its grade's income (8 stars: grade 2,
-	// 200 coins) with the coin effects, and the next collect is a day away.
+	// A restaurant never collected pays its grade's income once it holds 25 stars (grade 4,
+	// 400 coins) with the coin effects, and the next collect is a day away.
 	[Fact]
 	public void CollectingARestaurantsIncome()
 	{
-		PlayerRecord p = Returning(1200, 2, 2, 2, 1, 1);
-		p.RestaurantTime["A_0003"] = "2020-01-01 00:00:00";
+		PlayerRecord p = Returning(1200, 3, 3, 3, 3, 3, 3, 3, 2, 1, 1);
 		using (var chain = new ServerChain(returning: p))
 		{
 			Host host = EnterTown(chain);
 			host.Tap("Shop_A_0003/StarIcon");
 			host.Wait(0.5f);
-			Assert.Equal("+200", Text(host, "GetCoinEffect(Clone)/Label"));
-			Assert.Equal("star_2", Clip(GameObject.Find("ComeInEffect(Clone)")));
-			Assert.Equal("1400", Coins(host));
+			Assert.Equal("+400", Text(host, "GetCoinEffect(Clone)/Label"));
+			Assert.Equal("star_4", Clip(GameObject.Find("ComeInEffect(Clone)")));
+			Assert.Equal("1600", Coins(host));
 			Assert.True(Extern.GetRemainderTimeFromSecond(ModelManager.GetInstance().GetUserData().GetNextRestaurantTime(AreaItems.A_0003)) > 80000);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
@@ -167,9 +166,9 @@ public class TownTests
 		}
 	}
 
-	// The post a new player receives from the server, with a reward code: the event tab lists it,
-	// its detail shows the rewards of the server's coupon table, and accepting opens the coupon
-	// popup with the code, which pays them.
+	// The post a new player receives from the server, with a reward code: the event tab lists it
+	// beside the CDN's notice, its detail shows the rewards of the server's coupon table, and
+	// accepting opens the coupon popup with the code, which pays them.
 	[Fact]
 	public void ReadingMailAndTakingItsReward()
 	{
@@ -185,7 +184,8 @@ public class TownTests
 			Assert.True(host.Click("EventTapBtn"));
 			host.Wait(0.5f);
 			Assert.Equal("Welcome gift", Text(host, "EventScrollView/Grid/cell_1/MailTitle"));
-			Assert.True(host.Click("MoreBtn"));
+			Assert.Equal("Welcome", Text(host, "EventScrollView/Grid/cell_N_0001/MailTitle"));
+			Assert.True(host.Click("cell_1/MoreBtn"));
 			Assert.Equal("5", Text(host, "reward_cell_Gem/Count"));
 			Assert.True(host.Click("DecideBtn"));
 			host.Wait(0.5f);
