@@ -50,9 +50,10 @@ public class TownTests
 		return go.GetComponentInChildren<SkeletonAnimation>().state.GetCurrent(0).Animation.Name;
 	}
 
-	// After the grill's stage map was seen (STAGE_INFO: its last stage has a star), only the
-	// 3,000-coin option is offered; it opens the sushi bar, whose building plays its opening, and
-	// closing the popup enters the new restaurant.
+	// After the grill's stage map was seen (STAGE_INFO: its last stage has a star), 13 stars reach
+	// the 9-star tier alone (3,000 coins) and the no-star tier (15 gems) stays on, too dear for 10
+	// gems; the tier opens the sushi bar, whose building plays its opening, and closing the popup
+	// enters the new restaurant.
 	[Fact]
 	public void BuyingTheNextRestaurant()
 	{
@@ -62,8 +63,12 @@ public class TownTests
 			host.Tap("Shop_A_0004");
 			host.Wait(2f);
 			Assert.Equal("Steak Grill(13/30)", Text(host, "PreviousStarCount"));
-			Assert.False(host.Find("OpenBtn_0").GetComponent<UIButton>().isEnabled);
-			Assert.True(host.Click("OpenBtn_3"));
+			Assert.False(host.Find("OpenBtn_2").GetComponent<UIButton>().isEnabled);
+			Assert.False(host.Find("OpenBtn_3").GetComponent<UIButton>().isEnabled);
+			Assert.True(host.Click("OpenBtn_0"));
+			Assert.Equal(Extern.GetMsg("NOT_ENOUGH_GEM"), Text(host, "MsgLabel"));
+			Assert.True(host.Click("OkBtn"));
+			Assert.True(host.Click("OpenBtn_1"));
 			Assert.True(host.Click("YesBtn"));
 			host.Wait(1f);
 			Assert.Equal("2000", Coins(host));
@@ -79,23 +84,24 @@ public class TownTests
 		}
 	}
 
-	// The purchase's refusals: a new player's grill has no stars, so the 500-coin option is refused by the
-	// server (stars) and the popup closes with nothing paid.
+	// With the grill's last stage unplayed only the no-star tier is on, and the server takes its
+	// 15 gems.
 	[Fact]
-	public void TheServerRefusesARestaurantWithoutTheStars()
+	public void OpeningARestaurantForGemsBeforeItsStars()
 	{
-		using (var chain = new ServerChain(returning: Returning(1200)))
+		PlayerRecord p = Returning(1200);
+		p.Gem = 20;
+		using (var chain = new ServerChain(returning: p))
 		{
 			Host host = EnterTown(chain);
 			host.Tap("Shop_A_0004");
 			host.Wait(2f);
-			Assert.False(host.Find("OpenBtn_3").GetComponent<UIButton>().isEnabled);
+			Assert.False(host.Find("OpenBtn_1").GetComponent<UIButton>().isEnabled);
 			Assert.True(host.Click("OpenBtn_0"));
 			Assert.True(host.Click("YesBtn"));
 			host.Wait(1f);
-			Assert.Null(GameObject.Find("OpenThemaPopup(Clone)"));
-			Assert.Equal("0_lock", Clip(GameObject.Find("Shop_A_0004")));
-			Assert.Equal("1200", Coins(host));
+			Assert.Equal("5", Text(host, "UserMoneyUI(Clone)/GemBack/Gem"));
+			Assert.Equal("2_wait_0", Clip(GameObject.Find("Shop_A_0004")));
 		}
 	}
 

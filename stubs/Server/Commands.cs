@@ -397,9 +397,10 @@ namespace GameServerStandIn
                 {
                     string prev = ThemaSeq[seq - 1];
                     if (!p.OpenAreas.Contains(prev)) throw new ServerError(AREA_NOT_OPENED);
-                    if (p.AreaStars(prev) < I(row["cost" + type + "_require_star"])) throw new ServerError(NOT_ENOUGHT_STARS);
+                    // as the client does, type 1 asks only its price; types 2-4 ask stars and the last stage
+                    if (type > 1 && p.AreaStars(prev) < I(row["cost" + type + "_require_star"])) throw new ServerError(NOT_ENOUGHT_STARS);
                     StageRecord last;
-                    if (!p.StagesOf(prev).TryGetValue(StageCount(prev), out last) || last.Star == 0) throw new ServerError(NOT_ENOUGHT_CLEARED_STAGE);
+                    if (type > 1 && (!p.StagesOf(prev).TryGetValue(StageCount(prev), out last) || last.Star == 0)) throw new ServerError(NOT_ENOUGHT_CLEARED_STAGE);
                 }
                 gem = I(row["cost" + type + "_gem"]);
                 coin = I(row["cost" + type + "_coin"]);
