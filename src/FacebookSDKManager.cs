@@ -511,8 +511,9 @@ public class FacebookSDKManager : MonoBehaviour {
 
   public void RecvGift(string query = "")
   {
-    // Both lists are rebuilt from this response; gift counts on friend objects are not reset, so
-    // repeated calls keep adding to Gift.
+    // Both lists and the gift counts of the friends in the list are rebuilt from this response, so
+    // a friend's Gift counts the requests pending now.
+    foreach (FacebookFriend friend in recvGiftList) friend.Gift = 0;
     recvGiftList.Clear();
     recvApprequetList.Clear();
     FB.API("/me/apprequests?limit=100" + query, HttpMethod.GET, RecvGiftCallback);

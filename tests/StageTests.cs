@@ -438,24 +438,24 @@ public class StageTests
 	public void AShareableStageOffersAFacebookShareAfterTheRound()
 	{
 		PlayerRecord p = ThreeStars();
-		for (int stage = 2; stage <= 9; stage++)
+		for (int stage = 2; stage <= 5; stage++)
 			p.StagesOf("A_0003")[stage] = new StageRecord { Score = 200, Star = 1 };
 		using (var chain = new ServerChain(returning: p))
 		{
 			Host host = EnterStageMap(chain);
 			Facebook.Unity.FB.LogInWithReadPermissions(null, null);
-			GameExtern.GetPtr().Stage = 10;
-			Config.GetPtr().SetFocusStage(AreaItems.A_0003, 10);
+			GameExtern.GetPtr().Stage = 5;
+			Config.GetPtr().SetFocusStage(AreaItems.A_0003, 6);	// as ResultPopup leaves it after a clear
 			int coin = Coin();
 			Extern.GoScene(SCENE.CIRCLE_STAGE, SCENE.GAME);
 			ServerChain.Pump(() => Seek(host, "FacebookSharePopup(Clone)") != null);
 			host.Wait(1f);
-			Assert.Equal(Extern.GetMsg("FB_SHARE_MENT_A_0003_10"), Text(host, "FacebookSharePopup(Clone)/Bg/Explain"));
+			Assert.Equal(Extern.GetMsg("FB_SHARE_MENT_A_0003_5"), Text(host, "FacebookSharePopup(Clone)/Bg/Explain"));
 
 			Assert.True(host.Click("OkBtn"));
 			host.Wait(1.5f);
 			Assert.Null(Seek(host, "FacebookSharePopup(Clone)"));
-			Assert.True(Config.GetPtr().IsDoneShare("A_0003_10"));
+			Assert.True(Config.GetPtr().IsDoneShare("A_0003_5"));
 			Assert.True(Coin() > coin);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}

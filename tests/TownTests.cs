@@ -400,7 +400,7 @@ public class TownTests
 	}
 
 	// The ticket a friend sent (Facebook's pending requests) waits on the bench; the receive popup
-	// lists its sender, and accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request
+	// lists its sender once however often the town was visited, and accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request
 	// from Facebook.
 	[Fact]
 	public void ReceivingAFriendsGiftTicket()
@@ -415,7 +415,8 @@ public class TownTests
 			Assert.True(host.Click("OkBtn"));
 			host.Wait(1f);
 
-			host = EnterTown(chain);
+			EnterTown(chain);
+			host = EnterTown(chain);	// each town visit asks Facebook for the pending requests again
 			Assert.Equal("facebook_wait_new", Clip(GameObject.Find("FaceBookBench(Clone)")));
 			host.Tap("FaceBookBench(Clone)");
 			host.Wait(1f);
