@@ -130,7 +130,10 @@ public class Rail : MonoBehaviour {
 			if( dish.m_Dish == GameManager.GetPtr().m_CollisionObj )
 			{
 				if( dish.Collision( GameManager.GetPtr().m_SelectObj.gameObject ) )
+				{
+					GameManager.GetPtr().m_SelectObj.GetComponent<Bowl>().ClearTable();
 					GameManager.GetPtr().DeleteSelectObj( "success" );
+				}
 			}
 		}
 	}

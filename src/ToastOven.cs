@@ -361,6 +361,7 @@ class
 		ClickToastOven ()
 		{
 				if (m_CurMotion == TOASTOVEN_MOTION.COMPLETE) {
+						m_Time = 0f;
 						SetToastOvenMotion (TOASTOVEN_MOTION.OPEN);
 				}
 		}

@@ -192,8 +192,8 @@ public class CoffeeTests
 
 	// The oven in stage 5 (cookie G_1008): a cookie dragged from its button onto the oven closes it,
 	// bakes for the operation time and waits baked; pressed, the oven opens on a baked cookie that
-	// is the goods itself. A cookie left past the burn time opens burnt and goes in the bin. With
-	// the booster IT_0007 the oven opens by itself and nothing burns.
+	// is the goods itself. The next cookie bakes as long; left past the burn time it opens burnt and
+	// goes in the bin. With the booster IT_0007 the oven opens by itself and nothing burns.
 	[Fact]
 	public void ToastOvenBakesACookieBurnsOneLeftTooLongAndOpensItselfWithTheBooster()
 	{
@@ -227,6 +227,7 @@ public class CoffeeTests
 			clips = Clips(oven, "6_complete_wait");
 			Assert.Equal(new[] { cookie + "1_cookie_closed", cookie + "2_cookie_play", cookie + "3_cookie_complete",
 				cookie + "5_cookie_open_fail", "6_complete_wait" }, Names(clips));
+			Assert.Equal(8f, Span(clips, cookie + "2_cookie_play"), 1);	// the wait before the press is not taken off
 			Assert.Equal(8f, Span(clips, cookie + "3_cookie_complete"), 1);
 			Bowl burnt = oven.GetComponentInChildren<Bowl>();
 			Assert.Equal(GoodsItems.None, burnt.m_CompleteGoods);

@@ -203,6 +203,15 @@ public class SushiTests
 			Customer guest = Object.FindObjectsOfType<Customer>().Single(c => c.m_OrderList.Contains(GoodsItems.G_4001));
 			WaitFor(() => sushi == null, 90f);
 			Assert.DoesNotContain(GoodsItems.G_4001, guest.m_OrderList);
+
+			// A finished plate dropped straight on a passing dish rides it, and a new plate takes the table.
+			plate = MakeSushi("S_4005");
+			PlayerLoop.RunFor(1f);
+			GameObject dish = Object.FindObjectsOfType<RailDishCollider>().Where(d => d.transform.position.y > 0f).OrderBy(d => Mathf.Abs(d.transform.position.x)).First().gameObject;
+			Drag(plate.transform.position, Below(dish));
+			Assert.True(plate == null);
+			Assert.Equal("G_4001", dish.GetComponentInChildren<RailDish>().name);
+			Assert.Equal(new Vector3(0f, -240f, -161f), Find("B_4001").transform.position);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
