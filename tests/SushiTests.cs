@@ -207,6 +207,24 @@ public class SushiTests
 		}
 	}
 
+	// The third guest sits beside the start rail; a finished plate dropped on the start rail still
+	// goes to start slot 0 and rides the rail.
+	[Fact]
+	public void PlateOnTheStartRailBesideASeatedGuestRidesTheRail()
+	{
+		using (var chain = new ServerChain(returning: SushiOwner()))
+		{
+			PlaySushiRound(chain, 1);
+			WaitFor(() => Object.FindObjectsOfType<Customer>().Any(c => c.m_ChairID == 2 && c.m_State == CUSTOMER_STATE.WAIT), 30f);
+			Bowl plate = MakeSushi("S_4005");
+			PlayerLoop.RunFor(1f);
+			Drag(plate.transform.position, Find("M_4003_S").transform.position);
+			Assert.Equal(new Vector3(-930f, -285f, -150f), plate.transform.position);
+			WaitFor(() => RailGoods("G_4001") != null, 10f);
+			Assert.Empty(PlayerLoop.Exceptions);
+		}
+	}
+
 	static readonly Vector3 RailDrop = new Vector3(-840f, -340f, 0f);
 
 	// A goods-as-bowl (B_0000) made by a machine on its table, pressed and dropped on the rail.
@@ -348,7 +366,7 @@ public class SushiTests
 			WaitFor(() => Object.FindObjectsOfType<Customer>().Any(c => c.m_State == CUSTOMER_STATE.WAIT), 20f);
 			Customer guest = Object.FindObjectsOfType<Customer>().First(c => c.m_State == CUSTOMER_STATE.WAIT);
 			GoodsItems wanted = guest.m_OrderList[0];
-			Drag(boosters[0].transform.position, guest.transform.position - new Vector3(0f, 50f, 0f));
+			Drag(boosters[0].transform.position, guest.transform.position);
 			Assert.True(boosters[0] == null);
 			Assert.DoesNotContain(wanted, guest.m_OrderList);
 			Assert.Empty(PlayerLoop.Exceptions);
