@@ -400,8 +400,8 @@ public class TownTests
 	}
 
 	// The ticket a friend sent (Facebook's pending requests) waits on the bench; the receive popup
-	// lists its sender once however often the town was visited, and accepting it pays the ticket (FACEBOOK_SOCIAL) and deletes the request
-	// from Facebook.
+	// lists its sender once however often the town was visited, and accepting it pays the ticket
+	// (FACEBOOK_SOCIAL) and deletes the request from Facebook.
 	[Fact]
 	public void ReceivingAFriendsGiftTicket()
 	{
