@@ -58,7 +58,7 @@ public class AssetBundleManager : MonoBehaviour
 		// Make sure all dependencies are loaded
 		foreach (var dependency in dependencies)
 		{
-			if (m_DownloadingErrors.TryGetValue(assetBundleName, out error))
+			if (m_DownloadingErrors.TryGetValue(dependency, out error))
 				return bundle;
 
 			// Wait all the dependent assetBundles being loaded.
@@ -317,7 +317,7 @@ public class AssetBundleManager : MonoBehaviour
 			// If downloads failed.
 			if (download.error != null)
 			{
-				m_DownloadingErrors.Add(keyValue.Key, download.error);
+				m_DownloadingErrors[keyValue.Key] = download.error;
 				keysToRemove.Add(keyValue.Key);
 				continue;
 			}
