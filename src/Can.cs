@@ -41,7 +41,7 @@ public class Can : MonoBehaviour {
 				// A tap only counts when press and release land within 10 world units, so a drag
 				// that ends on the litter does not clean it.
 				float distance = Vector3.Distance(m_ClickPos, releasePos);
-				if(distance <= 10f)
+				if(distance <= 10f && m_CurMotion == CAN_MOTION.WAIT)
 				{
 					// IsMaxClean is called once per tap and itself bumps the clean count and sends
 					// packets, so it must not be called from anywhere else for the same tap.

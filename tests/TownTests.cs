@@ -265,7 +265,7 @@ public class TownTests
 	}
 
 	// Litter from can.dat; the cleaning that reaches the count pays coins (STREET_CLEANING),
-	// the can goes and the file no longer holds it.
+	// the can goes and the file no longer holds it. A piece is cleaned once, however often tapped.
 	[Fact]
 	public void CleaningUpLitter()
 	{
@@ -283,6 +283,13 @@ public class TownTests
 			Assert.Equal("1230", Coins(host));
 			string saved = Crypt.DecryptRJ256FromKey(Extern.LoadFile(Extern.GetFilePath("can.dat")), Extern.SAVE_KEY, Extern.SAVE_IV);
 			Assert.DoesNotContain("\"0\"", JSONNode.Parse(saved)["can"].ToString());
+			Assert.True(host.Click("OkBtn"));	// the first cleaning brings the street sweeper's quest
+			host.Wait(1f);
+			host.Tap("Can_3");
+			host.Tap("Can_3");	// again while it plays its touch: no second cleaning
+			host.Wait(2f);
+			saved = Crypt.DecryptRJ256FromKey(Extern.LoadFile(Extern.GetFilePath("can.dat")), Extern.SAVE_KEY, Extern.SAVE_IV);
+			Assert.Equal("1", JSONNode.Parse(saved)["clean_cnt"].Value);
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
