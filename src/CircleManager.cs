@@ -520,6 +520,7 @@ public class CircleManager : MonoBehaviour
 		{
 			m_bRotation = false;
 			m_MovePos = m_StartPos = Input.mousePosition;
+			m_MoveList.Clear();
 		}
 
 		if (Input.GetMouseButtonUp(0))
