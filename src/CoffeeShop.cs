@@ -37,7 +37,7 @@ public class CoffeeShop : GameManager
                     // Machines are tried only when the hit did not start a drag or spawn a sauce.
                     if (CollisionObject(rayhit.collider.gameObject) == false)
                     {
-                        if (rayhit.collider.gameObject == m_EspressoMachine.gameObject)
+                        if (m_EspressoMachine != null && rayhit.collider.gameObject == m_EspressoMachine.gameObject)
                         {
                             m_EspressoMachine.ClickEspressoMachine();
                         }
