@@ -121,8 +121,6 @@ public class Extern {
                 lang = "en";
                 break;
         }
-		// This overwrites the switch result, so the return is always "ko".
-		lang = "ko";
         return lang;
     }
     
