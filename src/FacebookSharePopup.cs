@@ -179,6 +179,12 @@ public class FacebookSharePopup : MonoBehaviour {
 	
 	void ClickClose()
 	{
+		// Close taps are ignored while the server report is pending; the reply closes the popup.
+		if( isSending == true )
+		{
+			return;
+		}
+		
 		PopupUIManager.Instance.RemoveObject(gameObject);
 		// Removed from the manager at once, but objects are destroyed only when the close
 		// animation calls Release.
