@@ -134,7 +134,7 @@ public class GoodsRecipe
     }
 
     /// <summary>
-    /// Bowl images whose ingredient list is not a subset of what was added are dropped permanently.
+    /// Bowl images whose ingredient list does not contain everything added are dropped permanently.
     /// The first image whose list matches the added items exactly sets the picture and effect.
     /// </summary>
     private void FindBowl()
@@ -218,7 +218,10 @@ public class GoodsRecipe
 
             if (valid == false)
             {
-                tmp.Add(product);
+                if (ContainsAdded(product) == false)
+                {
+                    tmp.Add(product);
+                }
                 continue;
             }
 
@@ -237,5 +240,22 @@ public class GoodsRecipe
         {
             m_Bowlimages.Remove(product);
         }
+    }
+
+    private bool ContainsAdded(ProductStruct product)
+    {
+        List<StuffItems> items = new List<StuffItems>(product.Group1);
+        items.AddRange(product.Group2);
+        items.AddRange(product.Group3);
+        items.AddRange(product.Group4);
+        items.AddRange(product.Group5);
+        foreach (StuffItems item in m_AddedItem)
+        {
+            if (items.Remove(item) == false)
+            {
+                return false;
+            }
+        }
+        return true;
     }
 }
