@@ -104,8 +104,7 @@ public class GrillShop : GameManager
 				// added.
 				CollisonBowSound(si);
 			}
-			// m_GrillMachine is read without a null check here, so this relies on the grill
-			// machine existing whenever a drop reaches this point.
+			// Does nothing on stages where the grill machine was not created.
 			CheckCollisionGrill();
 			// Always runs last so the dragged object is released whatever target took it.
 			RemoveSelectObj();
@@ -511,6 +510,8 @@ public class GrillShop : GameManager
 	
 	void CheckCollisionGrill()
 	{
+		if(m_GrillMachine == null)
+			return;
 		for(int i=0; i<m_GrillMachine.m_SlotList.Count; i++)
 		{
 			if(m_GrillMachine.m_SlotList[i].gameObject == m_CollisionObj )
