@@ -127,7 +127,7 @@ public class GrillSlot : MonoBehaviour {
                             if (m_Time >= GetMakeTime())
                             {
                                 m_Time = 0f;
-                                SetBeefMotion(BEEF_MOTION.RARE_ROTATE);
+                                SetBeefMotion(BEEF_MOTION.MEDIUM_ROTATE);
                             }
                         }
                     }
