@@ -107,13 +107,26 @@ public class LocalData : MonoBehaviour {
 
     public bool CompareHash(HashItems item) {
         if(m_HashFromServer.ContainsKey(item) == false) { return false; }
-        else if(m_HashFromServer[item].Equals(m_Hash[item])) { return true; }
+        if (m_Hash.ContainsKey (item) == false) {
+            // DataLoad replaces the server hashes with local ones, so the current ones are kept.
+            Dictionary<HashItems, string> serverHashs = new Dictionary<HashItems, string>(m_HashFromServer);
+            DataLoad ();
+            foreach (KeyValuePair<HashItems, string> pair in serverHashs) { m_HashFromServer[pair.Key] = pair.Value; }
+        }
+        if(m_HashFromServer[item].Equals(m_Hash[item])) { return true; }
         return false;
     }
 
     public bool CompareHash(AreaItems area, HashItems item) {
         // With no server hash, an area that is still empty ("[]") counts as matching, so it does
         // not trigger a download.
+        if (m_AreaData.ContainsKey (area) == false) {
+            m_AreaData[area] = new Dictionary<HashItems, string>();
+            m_AreaHash[area] = new Dictionary<HashItems, string>();
+            
+            DataLoad(area);
+        }
+        
         if (m_AreaHashFromServer[area].ContainsKey(item) == false) { 
             if( m_AreaData[area][item].Equals("[]") ){ return true; }
             return false;
