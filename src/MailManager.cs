@@ -238,6 +238,15 @@ public class MailManager
 			array.Add(mail.Export());
 		}
 		
+		// Saved states of posts not held now are kept as they were loaded.
+		foreach(KeyValuePair<string, LocalMailChecker> saved in m_PostMailChecker) {
+			if(m_PostMail.ContainsKey(saved.Key)) { continue; }
+			JSONArray entry = new JSONArray();
+			entry.Add(saved.Key);
+			entry.Add(((int)saved.Value).ToString());
+			array.Add(entry);
+		}
+		
 		m_LocalData.Save(HashItems.POSTBOX, array.ToString());
 	}
 }
