@@ -63,6 +63,8 @@ public class MailPopup : MonoBehaviour
 	private List<PostData> cellEventList = new List<PostData>();
 	private int curCellCount = 0;
 	private int maxCellCount = 0;
+	private int builtPlayCount = 0;
+	private int builtEventCount = 0;
 	private GameObject objMailCell = null;
 	private GameObject objMailMoreBox = null;
 	private string addressLinkPage = string.Empty;
@@ -110,20 +112,21 @@ public class MailPopup : MonoBehaviour
 	void AddScroll()
 	{
 		// Fills whichever tab is active when the open animation finishes; the other tab stays
-		// empty until it is selected, where ClickEventTap fills it on demand.
+		// empty until it is selected, where the tab handlers fill it on demand.
+		StopCoroutine("CreateScroll");
 		if (PlayScrollViewPanel.gameObject.activeSelf)
 		{
-			curCellCount = 0;
+			curCellCount = builtPlayCount;
 			maxCellCount = cellPlayList.Count;
 		}
 		else
 		{
-			curCellCount = 0;
+			curCellCount = builtEventCount;
 			maxCellCount = cellEventList.Count;
 		}
 		// With zero messages no coroutine starts, so the drag-finished handler is never hooked and
 		// the arrows keep their current state.
-		if(maxCellCount > 0)
+		if(curCellCount < maxCellCount)
 			StartCoroutine("CreateScroll");
 		//----------------------------------------------------	
 		isOpenShowing = false;
@@ -340,6 +343,10 @@ public class MailPopup : MonoBehaviour
 		curGrid.Reposition();
 		curPanel.Refresh();
 		curScrollView.disableDragIfFits = true;
+		if(isPlayTab)
+			builtPlayCount = Index + 1;
+		else
+			builtEventCount = Index + 1;
 		return true;
 	}
 	//------------------------------------------------------------------
@@ -617,6 +624,10 @@ public class MailPopup : MonoBehaviour
 		EventScrollViewPanel.gameObject.SetActive(false);
 		btnPlayTap.normalSprite = "mail_tab1_1";
 		btnEventTap.normalSprite = "mail_tab2_2";
+		if(!isOpenShowing && builtPlayCount < cellPlayList.Count)
+		{
+			AddScroll();
+		}
 		if(cellPlayList.Count < 1)
 		{
 			sprUpArrow.gameObject.SetActive(false);
@@ -644,8 +655,8 @@ public class MailPopup : MonoBehaviour
 		btnPlayTap.normalSprite = "mail_tab1_2";
 		btnEventTap.normalSprite = "mail_tab2_1";
 		// Lazily fills the event list the first time its tab is opened after the popup has
-		// finished opening; an already filled grid is not rebuilt.
-		if(!isOpenShowing && EventGrid.GetChildList().Count == 0)
+		// finished opening; cells already built are not rebuilt.
+		if(!isOpenShowing && builtEventCount < cellEventList.Count)
 		{
 			AddScroll();
 		}
