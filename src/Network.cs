@@ -239,7 +239,7 @@ public class Network : MonoBehaviour
     }
     private void CheckSendList()
     {
-        if (m_SendList.Count <= 0)
+        if (m_SendList.Count <= 0 || (m_Req != null && m_FriendSendList.Contains(m_Req)))
         {
             CheckFriendSendList();
             return;
