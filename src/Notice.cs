@@ -121,7 +121,7 @@ public class Notice : MonoBehaviour {
 						// list; the image URL is a format string taking the language as {0}.
 						string language = "english";
 						var languageNode = noticeNode["language"] as JSONArray;
-						for(int i=0;i<languageNode.Count;i++)
+						for(int i=0;languageNode != null && i<languageNode.Count;i++)
 						{
 							string langStr = Config.GetPtr().LANGUAGE.ToString();
 							
