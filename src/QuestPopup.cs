@@ -299,7 +299,7 @@ public class QuestPopup : MonoBehaviour
 
         // Slot i shows the i-th nonzero reward, so with coin and ticket only, the ticket goes in
         // slot 1.
-        for (int i = 0; i < questRewardList.Count; i++)
+        for (int i = 0; i < questRewardList.Count && i < labelRewardCount.Length; i++)
         {
             switch (questRewardList[i].m_Type)
             {
