@@ -26,6 +26,7 @@ public class Rail : MonoBehaviour {
 	private SkeletonAnimation m_StartRail;
 	private float m_RotationRailTimeScale;
 	private float m_OldStartRailTimeScale;
+	private float m_PausedStartRailTimeScale;
 	private Vector2 m_Focus;
 	private float m_MaxTime;
 	private MachineStruct m_Machine;
@@ -44,7 +45,7 @@ public class Rail : MonoBehaviour {
 	public void Pause()
 	{
 		m_RotationRailTimeScale = m_RotationRail.timeScale;
-		m_OldStartRailTimeScale = m_StartRail.timeScale;
+		m_PausedStartRailTimeScale = m_StartRail.timeScale;
 		
 		m_RotationRail.timeScale 	= 0f;
 		m_StartRail.timeScale		= 0f;
@@ -61,7 +62,7 @@ public class Rail : MonoBehaviour {
 	public void Resume()
 	{
 		m_RotationRail.timeScale 	= m_RotationRailTimeScale;
-		m_StartRail.timeScale		= m_OldStartRailTimeScale;
+		m_StartRail.timeScale		= m_PausedStartRailTimeScale;
 		for( int i = 0; i < MAX_START_RAIL_SLOT; ++i )
 		{
 			if( m_StartRailObj[ i ] != null )
@@ -326,7 +327,7 @@ public class Rail : MonoBehaviour {
 			}
 			else
 			{
-				if( !m_FullSlot[ i - 1] && m_FullSlot[ i ] && !m_Moving[ i ] )
+				if( !m_FullSlot[ i - 1] && !m_Moving[ i - 1 ] && m_FullSlot[ i ] && !m_Moving[ i ] )
 				{
 					Hashtable param = new Hashtable();
 					param.Add( "x" , target_px[ i ] );
