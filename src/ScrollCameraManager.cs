@@ -163,6 +163,7 @@ public class ScrollCameraManager : MonoBehaviour
 			hash.Add( "time", 0.4f);
 			hash.Add("easetype",iTween.EaseType.spring);
 			iTween.MoveTo(gameObject, hash);
+			m_MoveList.Clear();
 		}else if(flag){
 			SetPower();
 		}
