@@ -40,6 +40,8 @@ public class StartPopup : MonoBehaviour
 	
 	private bool isOpenShowing;
 	
+	private bool isRequesting;
+	
 	static StartPopup _instance = null;
 	/// <summary>
 	/// Lazy singleton: reuses a scene instance if one exists, otherwise creates a bare GameObject
@@ -549,6 +551,8 @@ public class StartPopup : MonoBehaviour
 	/// </summary>
 	private void RecvInGameItemPackect(JSONNode response, Errors error)
 	{
+		isRequesting = false;
+		
 		switch (error) 
 		{
 			case Errors.NO_ERROR:
@@ -573,11 +577,15 @@ public class StartPopup : MonoBehaviour
 		if(isOpenShowing == true)
 			return;
 		
+		if(isRequesting == true)
+			return;
+		
 		Sound.Play(SND.SELECT_BT_SND);
 		
 		UserMoneyUI.Instance.DisableNumberAni();
 		
 		//Add Free Package
+		GameExtern.GetPtr().m_UseItemList.Clear();
 		for(int i=0; i<freeItemList.Count; i++)
 		{
 			GameExtern.GetPtr().m_UseItemList.Add(freeItemList[i]);
@@ -586,6 +594,7 @@ public class StartPopup : MonoBehaviour
 		// Only paid boosters need the server; with none selected the game starts directly.
 		if(UseItem())
 		{
+			isRequesting = true;
 			SendInGameItemPackect();
 		}
 		else
