@@ -23,6 +23,7 @@ public class SteamEgg : MonoBehaviour {
 	private MachineInfo m_MachineInfo;
 	private StuffInfo m_InputStuff;
 	private GameObject m_CompleteGoods;
+	private bool m_GoodsMade;
 
 	private float m_TimeScale;
 	private float m_OldTimeScale;
@@ -124,6 +125,9 @@ public class SteamEgg : MonoBehaviour {
 		if( !TutorialManager.GetPtr().IsButtonDown( gameObject.name ))
 			return;
 
+		if(m_CurMotion == STEAM_EGG_MOTION.COMPLETE && !m_GoodsMade)
+			CreateGoods();
+
 		if(m_CurMotion == STEAM_EGG_MOTION.WAIT)
 		{
 			int time = 0;
@@ -139,6 +143,7 @@ public class SteamEgg : MonoBehaviour {
 	private void CreateGoods()
 	{
 		// Makes one bowl per slot, and a slot is silently skipped when no THIRD table is free.
+		m_GoodsMade = false;
 		for( int i = 0; i < m_MachineInfo.SlotCount; ++i )
 		{
 			
@@ -148,6 +153,7 @@ public class SteamEgg : MonoBehaviour {
 				continue;
 			
 			m_CompleteGoods = (GameObject)Instantiate( m_GoodsPrefab );
+			m_GoodsMade = true;
 			MyAssetBundle.ChangeShader(m_CompleteGoods);
 			Vector3 new_pos = ThemeManager.GetPtr().m_SushiShop.GetTablePos( TABLE_TYPE.THIRD, new_table_index );
 
