@@ -118,7 +118,8 @@ public class SushiShop : GameManager
                 }
 
                 CheckCollisionTrash();
-				m_Rail.CheckCollisionRailDish();
+				if (m_Rail != null)
+					m_Rail.CheckCollisionRailDish();
 
 				RemoveSelectObj();
             }
@@ -610,7 +611,7 @@ public class SushiShop : GameManager
 
     void CheckCollisionStartRail()
     {
-        if (m_Rail.gameObject == m_CollisionObj)
+        if (m_Rail != null && m_Rail.gameObject == m_CollisionObj)
         {
             if (m_Rail.Collision(m_SelectObj) == true)
             {
