@@ -146,6 +146,11 @@ public class UITutorialManager : MonoBehaviour
         {
             Destroy(m_Balloon);
         }
+        if (m_Hand)
+        {
+            Destroy(m_Hand);
+            m_Hand = null;
+        }
         Destroy(this.gameObject);
     }
 
@@ -358,8 +363,8 @@ public class UITutorialManager : MonoBehaviour
         }
         else
         {
-            // A world position here is later used as a local position under UI Root.
-            m_Start = target.transform.position;
+            // The world position is converted to a local position under UI Root.
+            m_Start = m_UIRoot.transform.InverseTransformPoint(target.transform.position);
         }
 
         m_Start.z = -300;
@@ -432,11 +437,11 @@ public class UITutorialManager : MonoBehaviour
     }
 
     /// <summary>
-    /// Resets with world position, whereas ShowHand set the hand's local position.
+    /// Resets with local position, as ShowHand set the hand's local position.
     /// </summary>
     private void DoneMove()
     {
-        m_Hand.transform.position = m_Start;
+        m_Hand.transform.localPosition = m_Start;
         this.MoveHand();
     }
 
