@@ -101,7 +101,8 @@ public class UnityAdsManager : MonoBehaviour
     {
         PopupUIManager.Instance.RemoveObject(gameObject);
         // Release destroys the effect objects too, whether or not CreateEffect ran.
-        Destroy(saAni);
+        if (saAni != null)
+            Destroy(saAni.gameObject);
         Destroy(rewardCntObj);
         Destroy(gameObject);
     }

@@ -308,6 +308,7 @@ public class TownTests
 			Assert.Equal("1_ticket", Clip(GameObject.Find("AdsReward(Clone)")));
 			host.Wait(2f);
 			Assert.Equal("4", Text(host, "UserMoneyUI(Clone)/TicketBack/Ticket"));
+			Assert.Null(GameObject.Find("AdsReward(Clone)"));
 			Assert.Empty(PlayerLoop.Exceptions);
 		}
 	}
