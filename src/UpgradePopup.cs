@@ -329,8 +329,7 @@ public class UpgradePopup : MonoBehaviour {
 			} else if(label.name.Equals("Explain")) {
 				label.trueTypeFont = Config.GetPtr().FONT;
 				// These fields keep pointing at the parts of the cell created last;
-				// SetTypeAndValue writes its icon through sprTypeIcon, so it has to run right
-				// after the cell's own lookup.
+				// SetTypeAndValue looks up sprTypeIcon again in the cell it is given.
 				labelExplain = label;
 			}
 		}
@@ -422,6 +421,11 @@ public class UpgradePopup : MonoBehaviour {
 	private void SetTypeAndValue(GameObject cellObject, UPGRADE_CELL_INFOMATION Info)
 	{
 		string Typestr = string.Empty;
+		foreach(UISprite sprite in cellObject.GetComponentsInChildren<UISprite>()) {
+			if(sprite.name.Equals("TypeIcon")) {
+				sprTypeIcon = sprite;
+			}
+		}
 		switch(Info.m_ItemAttribute.Attr)
 		{
 		case UpgradeAttribute.OperationTime:
@@ -688,6 +692,8 @@ public class UpgradePopup : MonoBehaviour {
 		// The interior grid is built lazily the first time this tab is opened. After that the
 		// cells are kept and only the panel is switched.
 		if(InteriorGrid.GetChildList().Count == 0) {
+			btnKitchenTap.enabled = false;
+			btnInteriorTap.enabled = false;
 			AddScroll();
 		}
 		
