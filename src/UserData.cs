@@ -126,9 +126,14 @@ public class UserData {
 		// restauanrt情報
 		if (json ["restaurant_time"].GetType ().Name == "JSONArray") {
 			for (int i = 0; i < json ["restaurant_time"].Count; i++) {
-				AreaItems id = (AreaItems)Enum.Parse (typeof(AreaItems), json ["restaurant_time"] [i] ["area_id"].Value);
+				AreaItems id;
+				try {
+					id = (AreaItems)Enum.Parse (typeof(AreaItems), json ["restaurant_time"] [i] ["area_id"].Value);
+				} catch (ArgumentException) {
+					continue;
+				}
 				DateTime time = DateTime.Parse (json ["restaurant_time"] [i] ["next_time"].Value);
-                // Area names unknown to the enum make Enum.Parse throw before this check; the
+                // Area names unknown to the enum are skipped above; the
                 // check only skips enum values missing from the dictionary.
                 if (m_RestaurantTime.ContainsKey (id)) {
 					m_RestaurantTime [id] = time;
