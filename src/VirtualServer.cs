@@ -140,19 +140,22 @@ public class VirtualServer : MonoBehaviour {
 	#region Private methods
 	
 	/// <summary>
-	/// Only the oldest queued request is sent per successful session reply; the session key is put
-	/// into it first when one exists.
+	/// Every queued request is sent, oldest first, on a successful session reply; the session key is put
+	/// into each first when one exists.
 	/// </summary>
 	private void DoWork()
 	{
-		// session key
-		if(!m_Model.GetSessionKey().Equals(string.Empty))
+		while(m_ReqList.Count > 0)
 		{
-			m_ReqList[0].ChangeKey(m_Model.GetSessionKey());
+			// session key
+			if(!m_Model.GetSessionKey().Equals(string.Empty))
+			{
+				m_ReqList[0].ChangeKey(m_Model.GetSessionKey());
+			}
+			
+			m_ReqList[0].JsonAsk();
+			m_ReqList.RemoveAt(0);
 		}
-		
-		m_ReqList[0].JsonAsk();
-		m_ReqList.RemoveAt(0);
 	}
 	#endregion
 }
