@@ -325,6 +325,7 @@ public class WorldManager : MonoBehaviour {
                 }
 
             default:
+                SendDailyRewardPacket();
                 break;
         }
     }
