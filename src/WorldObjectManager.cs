@@ -162,6 +162,11 @@ public class WorldObjectManager : MonoBehaviour {
 			// Removing the picked guest keeps each one from being drawn twice.
 			lstChar.Remove(id);
 
+			if (m_QuestCharDic.ContainsKey(id))
+			{
+				continue;
+			}
+
 			m_QuestCharDic.Add(id, GuestQuestStatus.NoQuest);
 			nMaxCount--;
 		}
