@@ -832,7 +832,7 @@ public class UpgradePopup : MonoBehaviour {
 	{
 		// Clearing isUpgradeSending only when the effect completes blocks a new upgrade or tab
 		// switch while the effect plays.
-		Destroy(upgradeAni);
+		Destroy(upgradeAni.gameObject);
 		SetScroll(true);
 		isUpgradeSending = false;
 	}
