@@ -183,7 +183,7 @@ public class ModelManager : MonoBehaviour {
         m_UserData.Update(json["output"]);
         var item = JsonParse.GetInstance().GetInGameItem();
         foreach (string key in json["output"]["game_item"].Keys) {
-          var type = (InGameItems)(int)Enum.Parse(typeof(InGameItems), key);
+          var type = (InGameItems)Enum.Parse(typeof(InGameItems), key);
           item[type].SetSaleState(
               json["output"]["game_item"][key]["date"].Value,
               json["output"]["game_item"][key]["sale"].AsInt);
@@ -208,7 +208,7 @@ public class ModelManager : MonoBehaviour {
         m_ItemData.Update(json["output"]["area"].Value, json["output"]["item"]);
         break;
       case Cmds.STAGE_INFO:
-        GameExtern.GetPtr().AreaItem = (AreaItems)(int)Enum.Parse(typeof(AreaItems), json["output"]["area"].Value);
+        GameExtern.GetPtr().AreaItem = (AreaItems)Enum.Parse(typeof(AreaItems), json["output"]["area"].Value);
         m_StageModel.SelectArea(GameExtern.GetPtr().AreaItem);
         m_StageModel.Update(json["output"]["stage"]);
         // Stage 정보를 받아와서 최근 Clear한 Stage에 맞게 Item의 갯수를 수정합니다.
@@ -267,7 +267,7 @@ public class ModelManager : MonoBehaviour {
       case Cmds.SHOP_ITEM:
         m_UserData.Update(json["output"]["user"]);
         var inGameItemDB = JsonParse.GetInstance().GetInGameItem();
-        InGameItems inGameItems = (InGameItems)(int)Enum.Parse(typeof(InGameItems), json["output"]["item"].Value);
+        InGameItems inGameItems = (InGameItems)Enum.Parse(typeof(InGameItems), json["output"]["item"].Value);
         inGameItemDB[inGameItems].SetSaleState(2);
         break;
       case Cmds.POWERBALL_SPIN:

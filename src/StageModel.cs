@@ -121,7 +121,7 @@ public class StageModel {
   public void SetAreaInfo(JSONArray json) {
     m_AreaInfo.Clear();
     for (int i = 0; i < json.Count; ++i) {
-      AreaItems area = (AreaItems)(int)Enum.Parse(typeof(AreaItems), json[i]["area"].Value);
+      AreaItems area = (AreaItems)Enum.Parse(typeof(AreaItems), json[i]["area"].Value);
       var stars = json[i]["stars"].AsInt;
       m_AreaInfo.Add(area, stars);
     }
@@ -129,7 +129,7 @@ public class StageModel {
   }
 
   public void SetAreaInfo(JSONNode json) {
-    AreaItems area = (AreaItems)(int)Enum.Parse(typeof(AreaItems), json["area"].Value);
+    AreaItems area = (AreaItems)Enum.Parse(typeof(AreaItems), json["area"].Value);
     var star = json["stars"].AsInt;
     if (m_AreaInfo.ContainsKey(area)) {
       m_AreaInfo[area] = star;
