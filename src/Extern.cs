@@ -111,10 +111,9 @@ public class Extern {
     static public string GetLanguage()
     {
         string lang = string.Empty;
-		int TempNumber = (int)Config.GetPtr().LANGUAGE;
-		switch(TempNumber)
+		switch(Config.GetPtr().LANGUAGE)
 		{
-			case 23:
+			case SystemLanguage.Korean:
 				lang = "ko";
 				break;
             default:
