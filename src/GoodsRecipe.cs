@@ -244,11 +244,7 @@ public class GoodsRecipe
 
     private bool ContainsAdded(ProductStruct product)
     {
-        List<StuffItems> items = new List<StuffItems>(product.Group1);
-        items.AddRange(product.Group2);
-        items.AddRange(product.Group3);
-        items.AddRange(product.Group4);
-        items.AddRange(product.Group5);
+        List<StuffItems> items = new List<StuffItems>(product.Stuff);
         foreach (StuffItems item in m_AddedItem)
         {
             if (items.Remove(item) == false)
