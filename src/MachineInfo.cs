@@ -107,8 +107,8 @@ public class MachineInfo {
     }
 
     /// <summary>
-    /// Note that obj.Input1 is the table's own list, so removing items here changes the recipe data
-    /// itself.
+    /// True if some remaining recipe still lacks this ingredient. obj.Input1 hands out a copy, so
+    /// removing the inputs already in leaves the recipe data as it is.
     /// </summary>
     public bool IsAddStuff(StuffInfo stuff){
         bool ret = false;
@@ -171,7 +171,7 @@ public class MachineInfo {
 
     /// <summary>
     /// Returns the first recipe whose inputs are all present, or null. Matched entries are removed
-    /// from the recipe's own list.
+    /// from a copy of the recipe's list.
     /// </summary>
     public MachineTable IsCompleteStuff(){
 
@@ -297,13 +297,13 @@ public class MachineInfo {
                 price += sInfo.Price;
 
                 // Base ingredients keep their own level; combined ones pass on their sub-levels,
-                // and duplicate keys throw.
+                // and a repeated key keeps the last level.
                 if(sInfo.Lv > 0){
-                    lv.Add (sInfo.ID, sInfo.Lv);
+                    lv[sInfo.ID] = sInfo.Lv;
                 }
                 else{
                     foreach(KeyValuePair<StuffItems, int> kvp in sInfo.SubLevel){
-                        lv.Add (kvp.Key, kvp.Value);
+                        lv[kvp.Key] = kvp.Value;
                     }
                 }
             }
