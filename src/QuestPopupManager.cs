@@ -60,14 +60,14 @@ public class QuestPopupManager : MonoBehaviour
         // An empty list shows no popup and logs no start events.
         if (m_QuestList.Count <= 0) return;
 
-        NextQuest();
-
         for (int i = 0; i < m_QuestList.Count; i++)
         {
             logParams.Clear();
             logParams.Add("Quest ID", m_QuestList[i].ID.ToString());
             FacebookSDKManager.Instance.LogEvent("Quest Start", logParams);
         }
+
+        NextQuest();
     }
 
     void Start() { }
