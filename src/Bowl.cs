@@ -404,9 +404,8 @@ public class Bowl : MonoBehaviour
 
 	
 	/// <summary>
-	/// Each "Layer_" child shows the first matching input that is still listed for it. The match is
-	/// removed from the prefab info, and that info is shared through GameManager, so later bowls of
-	/// the same ID see fewer layers.
+	/// Each "Layer_" child shows the last of the bowl's inputs listed for it, or is hidden. The
+	/// match is removed from a copy of the prefab info, so other bowls keep every layer.
 	/// </summary>
 	void ChangeBowlImage()
 	{
